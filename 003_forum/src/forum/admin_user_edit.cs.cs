@@ -5,7 +5,6 @@ using System.Web.UI.HtmlControls;
 
 
 using fentedor.bin;
-using fentedor.pageElements.pages;
 using fentedor.forum.controls;
 using fentedor.forum.DAL;
 using fentedor.forum.DAL.DAO;

@@ -6,7 +6,6 @@ using System.Data;
 
 
 using fentedor.bin;
-using fentedor.pageElements.pages;
 using fentedor.forum.DAL;
 using fentedor.forum.DAL.DAO;
 using fentedor.forum.controls;

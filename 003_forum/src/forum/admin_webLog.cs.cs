@@ -8,7 +8,6 @@ using System.Xml;
 using System.Xml.Xsl;
 
 using fentedor.bin;
-using fentedor.pageElements.pages;
 using fentedor.forum.DAL;
 using fentedor.forum.DAL.DAO;
 using fentedor.forum.controls;

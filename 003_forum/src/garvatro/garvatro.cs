@@ -11,8 +11,6 @@ namespace fentedor.forum
 {
 	using fentedor.forum.DAL;
 	using fentedor.forum.DAL.DAO;
-	using fentedor.forum.model;
-	using fentedor.forum.utils;
 	using System.Web.Mail;
 	using fentedor.bin;
 

@@ -11,7 +11,6 @@ namespace fentedor.forum
 {
 	using fentedor.bin;
 	using fentedor.forum.controls;
-	using fentedor.forum.utils;
 	using fentedor.forum.DAL.DAO;
 	using fentedor.forum.DAL;
     

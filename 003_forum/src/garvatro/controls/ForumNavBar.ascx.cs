@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using fentedor.bin;
-using mg.db;
 using fentedor.forum.DAL;
 using fentedor.forum.DAL.DAO;
 

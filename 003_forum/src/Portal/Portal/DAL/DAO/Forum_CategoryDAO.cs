@@ -12,7 +12,7 @@ namespace fentedor.forum.DAL.DAO
     /// <summary>
     /// Summary description for Forum_CategoryDAO.
     /// </summary>
-    public class Forum_CategoryDAO : fentedor.forum.DAL.DAO.Forum_CategoryDS
+    public class Forum_CategoryDAO : fentedor.forum.DAL.Forum_CategoryDS
     {
         private OleDbConnection connection ;
         /// <summary>
