@@ -134,17 +134,17 @@ namespace fentedor.bin
 
         public static string GetApplicationAvatarDirectory()
         {
-            return ConfigMgr.GetApplicationPath()+"images\\avatars\\";
+            return ConfigMgr.GetApplicationPath()+"images/avatars/";
         }
 
          public static string GetApplicationUserDirectory()
         {
-            return ConfigMgr.GetApplicationPath()+"images\\users\\";
+            return ConfigMgr.GetApplicationPath()+"images/users/";
         }
 
          public static string GetApplicationAttachmentDirectory()
          {
-             return ConfigMgr.GetApplicationPath() + "attachments\\";
+             return ConfigMgr.GetApplicationPath() + "attachments/";
          }
 
          public static string GetApplicationStyleSheet()
@@ -177,7 +177,7 @@ namespace fentedor.bin
         
         public static string GetAttachmentDirectory()
         {
-            return ConfigMgr.getBasePath() + "attachments\\";
+            return ConfigMgr.getBasePath() + "attachments/";
         }
 
         public static string GetAvatarDirectory()

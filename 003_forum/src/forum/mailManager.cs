@@ -37,7 +37,7 @@ namespace fentedor.bin
                 formatBody();
                 mailBody = mailBody.Replace("[REPLACE_EMAIL]", email);
                 mailBody = mailBody.Replace("[REPLACE_PASSWORD]", password);
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\icon_mini_members.gif", "Account Information", "icon_mini_members.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/icon_mini_members.gif", "Account Information", "icon_mini_members.gif");
             }
             catch (Exception e)
             {
@@ -56,7 +56,7 @@ namespace fentedor.bin
                 formatBody();
                 mailBody = mailBody.Replace("[REPLACE_EMAIL]", email);
                 mailBody = mailBody.Replace("[REPLACE_PASSWORD]", password);
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\icon_mini_members.gif", "Account Information", "icon_mini_members.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/icon_mini_members.gif", "Account Information", "icon_mini_members.gif");
             }
             catch (Exception e)
             {
@@ -77,8 +77,8 @@ namespace fentedor.bin
                 mail.From = rec_email;
                 mail.AddEmail(rec_name, rec_email);
                 mail.Subject = ConfigMgr.GetCompanyName() + " Forums Private Message";
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\icon_mail.gif", "New Mail", "icon_mail.gif");
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\reply_button.gif", "Reply", "reply_button.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/icon_mail.gif", "New Mail", "icon_mail.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/reply_button.gif", "Reply", "reply_button.gif");
             }
             catch (Exception e)
             {
@@ -107,8 +107,8 @@ namespace fentedor.bin
                 {
                     mail.AddBcc(ConfigMgr.GetCompanyName(), ConfigMgr.GetWatchListEmail());
                 }
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\icon_watch.gif", "Forum Watch", "icon_watch.gif");
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\view_thread_button.gif", "View Thread", "view_thread_button.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/icon_watch.gif", "Forum Watch", "icon_watch.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/view_thread_button.gif", "View Thread", "view_thread_button.gif");
             }
             catch (Exception e)
             {
@@ -133,7 +133,7 @@ namespace fentedor.bin
                 {
                     mail.AddBcc("Forum Moderator", gRow.email);
                 }
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\icon_alert.gif", "New Post", "icon_alert.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/icon_alert.gif", "New Post", "icon_alert.gif");
             }
             catch (Exception e)
             {
@@ -152,8 +152,8 @@ namespace fentedor.bin
                 mail.From = ConfigMgr.GetSupportEmail();
                 mail.AddEmail(member.full_name, member.email);
                 mail.Subject = ConfigMgr.GetCompanyName() + " - Your Post Has Been Approved";
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\icon_alert.gif", "New Post", "icon_alert.gif");
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\view_thread_button.gif", "View Thread", "view_thread_button.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/icon_alert.gif", "New Post", "icon_alert.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/view_thread_button.gif", "View Thread", "view_thread_button.gif");
             }
             catch (Exception e)
             {
@@ -173,7 +173,7 @@ namespace fentedor.bin
                 mail.From = ConfigMgr.GetSupportEmail();
                 mail.AddEmail(member.full_name, member.email);
                 mail.Subject = ConfigMgr.GetCompanyName() + " - Your Post Has Been Rejected";
-                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\icon_alert.gif", "New Post", "icon_alert.gif");
+                mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/icon_alert.gif", "New Post", "icon_alert.gif");
             }
             catch (Exception e)
             {
@@ -210,7 +210,7 @@ namespace fentedor.bin
                 mailBody = mailBody.Replace("[REPLACE_FORUM_TITLE_SERVER_BASE]", forum_title);
                 if (forum_title.IndexOf("<IMG") > -1)
                 {
-                    mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images\\mg_forums.gif", "Forums.NET", "mg_forums.gif");
+                    mail.AttachInlineFile(ConfigMgr.GetApplicationPath() + "images/mg_forums.gif", "Forums.NET", "mg_forums.gif");
                 }
                 mailBody = mailBody.Replace("[REPLACE_COLOR]", ConfigMgr.GetEmailColorScheme());
                 TextReader fout = File.OpenText(ConfigMgr.GetTextEditorStyleSheet());
