@@ -399,7 +399,7 @@ private void Page_PreRender(object sender, System.EventArgs e)
 			try
 			{
 				StringBuilder l_buffer = new StringBuilder();
-				l_buffer.Append("<a href=\""+bin.ConfigMgr.GetPageDirectory()+"forum_category_group&category_id=");
+				l_buffer.Append("<a href=\""+bin.ConfigMgr.GetPageDirectory()+"forum_category_admin&category_id=");
 				l_buffer.Append(category_id);
 				l_buffer.Append("\"><IMG src=\""+bin.ConfigMgr.GetImageDirectory()+"manage_members_button.gif\" border=\"0\" style=\"CURSOR:hand\"></a>");
 

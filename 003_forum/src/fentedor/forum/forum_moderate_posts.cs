@@ -92,7 +92,7 @@ namespace fentedor.forum {
 			try{
 				Forum_PostDAO pd = new Forum_PostDAO();
 				pd.loadPendingForumPosts(cat_id, member_id);
-				dgPst.DataSource = pd.Forum_Post;
+				dgPst.DataSource = new DataView(pd.Forum_Post);
 				
 				dgPst.DataBind();
 				lblNewPosts.Text = pd.Forum_Post.Count.ToString();
