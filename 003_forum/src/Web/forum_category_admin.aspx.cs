@@ -58,6 +58,7 @@ namespace fentedor.forum
 					Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login_admin");
 				}
 				catch{}
+				return;
 			}
 
 

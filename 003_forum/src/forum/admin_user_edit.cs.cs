@@ -68,6 +68,7 @@ namespace fentedor.forum.admin
 					Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login_admin");
 				}
 				catch(Exception) {}
+				return;
 			}
 			
 			try

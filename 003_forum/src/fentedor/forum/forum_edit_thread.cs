@@ -32,7 +32,7 @@ namespace fentedor.forum {
 			bool adminCheck = false;
 			try{adminCheck = ((Forum_MemberDS.Forum_MemberRow) Session[ConfigMgr.GetAppPrefix() + "member"]).admin;}catch(Exception){}
 			
-			if (!adminCheck){try{Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login_admin");}catch{}}
+			if (!adminCheck){try{Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login_admin");}catch{} return;}
 			if(!this.Page.IsPostBack)
 			{
 				this.loadThreadInfo();

@@ -50,10 +50,11 @@ namespace fentedor.forum {
 				if(!member.admin && !Forum_GroupDAO.isGroupAdmin(cat_id, member.ID) && !Forum_GroupDAO.isGroupModerator(cat_id, member.ID))
 				{
 					try{Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login_admin");}catch{}
+					return;
 				}
 			}
 			catch
-			{try{Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login_admin");}catch{}}
+			{try{Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login_admin");}catch{} return;}
 			try
 			{
 				if(action.Value != "" && postid.Value != "")
