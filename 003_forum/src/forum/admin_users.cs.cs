@@ -177,7 +177,7 @@ namespace fentedor.forum.admin
 
 				this.dgUsers.CurrentPageIndex = 0;
 				
-				dgUsers.DataSource = memberDAO1.Forum_Member;
+				dgUsers.DataSource = new DataView(memberDAO1.Forum_Member);
 				dgUsers.DataBind();
 
 				//clear out the sort order session
