@@ -65,6 +65,7 @@ namespace fentedor.forum
 						Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login");
 					}
 				catch{}
+				return;
 			}
 
 			forum_navbar.clearCrumbs();
@@ -122,13 +123,13 @@ namespace fentedor.forum
 				{
 					if(((Session[ConfigMgr.GetAppPrefix() + "avatar_user_id"]!=null) && (is_admin!=false)) || (is_admin))
 					{		
-						RootImagesFolder.Value="images\\avatars_admin";
-						CurrentImagesFolder.Value="images\\avatars_admin";
+						RootImagesFolder.Value="images/avatars_admin";
+						CurrentImagesFolder.Value="images/avatars_admin";
 					}
 					else
 					{
-						RootImagesFolder.Value="images\\avatars";
-						CurrentImagesFolder.Value="images\\avatars";
+						RootImagesFolder.Value="images/avatars";
+						CurrentImagesFolder.Value="images/avatars";
 					}
 				}
 			}
@@ -182,7 +183,7 @@ namespace fentedor.forum
 					img.Attributes["unselectable"]	= "on";
 					img.Attributes["align"]	= "absmiddle";
 					img.Attributes["vspace"]= "36";
-					string currentfolder = CurrentImagesFolder.Value.Substring(0,CurrentImagesFolder.Value.LastIndexOf("\\"));
+					string currentfolder = CurrentImagesFolder.Value.Substring(0,CurrentImagesFolder.Value.LastIndexOf("/"));
 
 					Panel ImageHolder = new Panel();
 					ImageHolder.CssClass = "imageholder";
@@ -231,7 +232,7 @@ namespace fentedor.forum
 
 						Panel TitleHolder = new Panel();
 						TitleHolder.CssClass = "titleHolder";
-						TitleHolder.Controls.Add(new LiteralControl(directoryName.Replace(webdir + CurrentImagesFolder.Value + "\\","")));
+						TitleHolder.Controls.Add(new LiteralControl(directoryName.Replace(webdir + CurrentImagesFolder.Value + "/","")));
 
 						ImageSpacer.Controls.Add(TitleHolder);
 						GalleryPanel.Controls.Add(ImageSpacer);		
@@ -247,10 +248,10 @@ namespace fentedor.forum
 				{	
 					try {
 						fileName = filePath.ToString();
-						fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
+						fileName = fileName.Substring(fileName.LastIndexOf("/") + 1);
 
 						System.Web.UI.HtmlControls.HtmlImage img = new System.Web.UI.HtmlControls.HtmlImage();
-						img.Src = ConfigMgr.getBasePath() + CurrentImagesFolder.Value + "\\" + fileName;						
+						img.Src = ConfigMgr.getBasePath() + CurrentImagesFolder.Value + "/" + fileName;						
 
 						
 						Image MyImage = System.Drawing.Image.FromFile(filePath.ToString());
@@ -630,6 +631,7 @@ namespace fentedor.forum
 					}
 					catch
 					{}
+					return;
 				}
 
 				Session[ConfigMgr.GetAppPrefix() + "member"] = currentMember;
