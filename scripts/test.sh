@@ -7,4 +7,4 @@ rm -rf "$RUN/testdb"
 trap stop_all EXIT
 start_db "$RUN/testdb"
 start_site
-dotnet test "$ROOT/tests/Forum.Tests.csproj" -nologo "$@"
+xvfb-run -a dotnet test "$ROOT/tests/Forum.Tests.csproj" -nologo "$@"
