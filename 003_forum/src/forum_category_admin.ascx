@@ -17,7 +17,7 @@
 <input id="admin" type="hidden" runat="server">
 <input id="moderator" type="hidden" runat="server">
 <input id="group_member" type="hidden" runat="server">
-<div>Team members in <b><%=category.title%></b>: <%=administrators%> group administrator(s), <%=moderators%> moderator(s).</div>
+<div>Team members of this category: <%=administrators%> group administrator(s), <%=moderators%> moderator(s).</div>
 <asp:DataGrid id="dg_admins" runat="server" AutoGenerateColumns="False" Width="100%" CssClass="forumGrid" CellPadding="4" GridLines="Horizontal">
 	<HeaderStyle CssClass="forumGridHeader" />
 	<ItemStyle CssClass="forumGridItem" />
