@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="false" ValidateRequest="false" %>
+<%@ Page Language="C#" AutoEventWireup="false" ValidateRequest="false" Inherits="fentedor.forum.forum_page" %>
 <%@ Register TagPrefix="forum" TagName="garvatro" Src="garvatro.ascx" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN">
 <html>
