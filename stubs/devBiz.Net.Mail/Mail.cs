@@ -72,6 +72,8 @@ namespace devBiz.Net.Mail
 					foreach (Address a in Bcc)
 						message.Bcc.Add(a.ToMailAddress());
 					message.Subject = Subject;
+					// with no Body, Mono's SmtpClient sends a lone view without its linked resources
+					message.Body = "";
 					AlternateView html = AlternateView.CreateAlternateViewFromString(HTMLMessage.Body ?? "", null, MediaTypeNames.Text.Html);
 					foreach (string[] file in InlineFiles)
 					{
