@@ -212,6 +212,7 @@ namespace fentedor.forum
 				forum_member.name_first = account_name_first.Value.Trim();
 				forum_member.name_last = account_name_last.Value.Trim();
 				forum_member.website_url = account_website_url.Value.Trim();
+				forum_member.email = account_email.Value.Trim();
 					
 				forum_member.hide_email = chkHideEmail.Checked;
 				forum_member.allow_messaging = chkAllowMessage.Checked;
