@@ -50,7 +50,9 @@ http {
   }
 }
 CONF
-	fastcgi-mono-server4 /applications=/:"$WEBROOT/" /socket=tcp:127.0.0.1:9000 >"$RUN/fastcgi.log" 2>&1 &
+	# Mono 6.8's JIT with these three optimisations on can skip re-raising a Response.Redirect's ThreadAbortException
+	# at the end of a catch {}; it then fires later, at random, and the request ends in a 500 (ThreadStateException).
+	MONO_ENV_OPTIONS=-O=-cfold,-consprop,-copyprop fastcgi-mono-server4 /applications=/:"$WEBROOT/" /socket=tcp:127.0.0.1:9000 >"$RUN/fastcgi.log" 2>&1 &
 	echo $! >"$RUN/fastcgi.pid"
 	nginx -c "$RUN/nginx.conf" &
 	for i in $(seq 120); do [ "$(curl -s -o /dev/null -w "%{http_code}" http://127.0.0.1:8080/default.aspx)" != 502 ] && break; sleep 0.5; done
