@@ -26,7 +26,8 @@ namespace Forum.Tests
 				html = visitor.Get("forum");
 			}
 			Assert.Matches("Members:</td><td>" + members + "<", html);
-			Assert.Contains("forum_profile&id=1\">Administrator</a>", html);
+			object newest = Site.Scalar("select id from forum_member where active <> 0 order by member_date desc, id desc limit 1");
+			Assert.Contains("forum_profile&id=" + newest + "\">", html);
 		}
 	}
 }
