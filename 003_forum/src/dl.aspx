@@ -1,0 +1,1 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="fentedor.forum.dl" %>
