@@ -125,6 +125,7 @@ namespace fentedor.forum.DAL.DAO
                 handleNulls();
 
                 Forum_PostDAO p = new Forum_PostDAO() ;
+                Forum_CategoryDS.Forum_CategoryRow child = null;
                 foreach (Forum_CategoryDS.Forum_CategoryRow rw in Forum_Category.Rows)
                 {
                     rw.post_count -= deleted_post_count;
@@ -147,7 +148,17 @@ namespace fentedor.forum.DAL.DAO
                             rw.last_forum_post_author_id_fk = rw1.member_id_fk;
                             rw.last_forum_post_author = rw1.author_name;
                         }
+
+                        // a parent's last post may be the one of the sub-category below it
+                        if (child != null && !child.Islast_forum_post_id_fkNull() && (rw.Islast_forum_post_id_fkNull() || child.last_forum_post_date > rw.last_forum_post_date))
+                        {
+                            rw.last_forum_post_id_fk = child.last_forum_post_id_fk;
+                            rw.last_forum_post_date = child.last_forum_post_date;
+                            rw.last_forum_post_author_id_fk = child.last_forum_post_author_id_fk;
+                            rw.last_forum_post_author = child.last_forum_post_author;
+                        }
                     }
+                    child = rw;
                 }
 
                 this.update();
