@@ -91,7 +91,7 @@ namespace fentedor.forum.DAL.DAO
 		{
 			StringBuilder query = new StringBuilder();
 
-			query.Append("select * from forum_post post ");
+			query.Append("select post.*, category.locked as category_locked from forum_post post LEFT JOIN forum_category category ON category.ID = post.forum_category_id_fk ");
 			query.Append("WHERE post.ID = ?");
 
 			Clear();
