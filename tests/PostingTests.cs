@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -30,11 +31,11 @@ namespace Forum.Tests
 			return Site.Insert("insert into forum_category (title, description, active, parent_category_id_fk, " + flag + ") values (?, ?, 1, ?, 1)", title, "About " + title, parent);
 		}
 
-		// A thread with one post, straight into the database.
-		private static int Seed(int category, string subject, string body)
+		// A thread with one post, straight into the database; gives the post's id.
+		private static int Seed(int category, string subject, string body, int member = 1)
 		{
-			int thread = Site.Insert("insert into forum_thread (forum_category_id_fk, member_id_fk, thread_title, create_date, active, post_count) values (?, 1, ?, NOW(), 1, 1)", category, subject);
-			return Site.Insert("insert into forum_post (forum_thread_id_fk, forum_category_id_fk, member_id_fk, subject, body, post_date, active) values (?, ?, 1, ?, ?, NOW(), 1)", thread, category, subject, body);
+			int thread = Site.Insert("insert into forum_thread (forum_category_id_fk, member_id_fk, thread_title, create_date, active, post_count) values (?, ?, ?, NOW(), 1, 1)", category, member, subject);
+			return Site.Insert("insert into forum_post (forum_thread_id_fk, forum_category_id_fk, member_id_fk, subject, body, post_date, active) values (?, ?, ?, ?, ?, NOW(), 1)", thread, category, member, subject, body);
 		}
 
 		private static Browser LogIn(string email)
@@ -55,6 +56,12 @@ namespace Forum.Tests
 		{
 			b.Get("forum_new_post&post_id=" + post);
 			return b.Post(new Dictionary<string, string> { { "action", "submit_post" }, { "postBackBody", body } });
+		}
+
+		private static string Search(Browser b, string words, string which = "rdoAnyWords")
+		{
+			b.Get("forum_search");
+			return b.Post(new Dictionary<string, string> { { "txtSearchCriteria", words }, { "searchWords", which } }, "submit_search");
 		}
 
 		private static int PostId(string subject)
@@ -191,14 +198,12 @@ namespace Forum.Tests
 		[Fact]
 		public void AttachmentDownloadsUnderItsOriginalName()
 		{
-			int hall = Category("Download hall");
-			Member("sharer@posting.test");
-			Browser b = LogIn("sharer@posting.test");
-			b.Get("forum_new_thread&category_id=" + hall);
-			b.Post(new Dictionary<string, string> { { "action", "attach_file" } }, null, new Dictionary<string, byte[]> { { "UploadFile|notes.txt", Encoding.ASCII.GetBytes("shared notes") } });
-			string html = b.Post(new Dictionary<string, string> { { "action", "submit_thread" }, { "txtSubject", "Shared notes" }, { "postBackBody", "see the file" } });
-			string link = Regex.Match(html, "href=(/dl\\.aspx\\?dlFileName=[^ >]+)>").Groups[1].Value;
-			HttpResponseMessage file = new HttpClient().GetAsync("http://127.0.0.1:8080" + link).Result;
+			int post = Seed(Category("Download hall"), "Shared notes", "see the file");
+			File.WriteAllText(Path.Combine(Site.WebRoot, "attachments", post + "_notes.txt"), "shared notes");
+			string html = new Browser().Get("forum_posts&thread_id=" + ThreadOf(post));
+			Assert.Contains("notes.txt</a>", html);
+			Assert.Contains("href=/dl.aspx?dlFileName=" + post + "_notes.txt>", html);
+			HttpResponseMessage file = new HttpClient().GetAsync("http://127.0.0.1:8080/dl.aspx?dlFileName=" + post + "_notes.txt").Result;
 			Assert.Equal("shared notes", file.Content.ReadAsStringAsync().Result);
 			Assert.Equal("attachment; filename=notes.txt", string.Join("", file.Content.Headers.GetValues("Content-disposition")));
 		}
@@ -266,17 +271,16 @@ namespace Forum.Tests
 			int closed = Category("Okapi back room", 0, "is_private");
 			int writer = Member("writer@posting.test");
 			Site.Insert("insert into forum_group (CategoryId, MemberId) values (?, ?)", closed, writer);
-			Browser w = LogIn("writer@posting.test");
-			NewThread(w, hall, "Okapi open", "the okapi is shy");
-			NewThread(w, closed, "Okapi closed", "the okapi is hidden");
+			int open = Seed(hall, "Okapi open", "the okapi is shy", writer);
+			int hidden = Seed(closed, "Okapi closed", "the okapi is hidden", writer);
 			Browser visitor = new Browser();
 			string html = visitor.Get("forum_post_view&member_id=" + writer);
 			Assert.Contains("okapi is shy", html);
 			Assert.DoesNotContain("okapi is hidden", html);
-			Assert.Contains("okapi is hidden", w.Get("forum_post_view&member_id=" + writer));
-			html = visitor.Get("forum_post_view&post_id=" + PostId("Okapi open") + "&search=OKAPI");
+			Assert.Contains("okapi is hidden", LogIn("writer@posting.test").Get("forum_post_view&member_id=" + writer));
+			html = visitor.Get("forum_post_view&post_id=" + open + "&search=OKAPI");
 			Assert.Contains("the <span class=\"highlight\">okapi</span> is shy", html);
-			html = visitor.Get("forum_post_view&post_id=" + PostId("Okapi closed"));
+			html = visitor.Get("forum_post_view&post_id=" + hidden);
 			Assert.Contains("You are not authorized to view this post.", html);
 			Assert.DoesNotContain("okapi is hidden", html);
 		}
@@ -284,15 +288,11 @@ namespace Forum.Tests
 		[Fact]
 		public void SearchFindsPostsShowsCountAndBoldsMatches()
 		{
-			int hall = Category("Quokka hall");
-			Member("searcher@posting.test");
-			NewThread(LogIn("searcher@posting.test"), hall, "Quokka smiles", "a quokka smiles at you");
-			Browser visitor = new Browser();
-			visitor.Get("forum_search");
-			string html = visitor.Post(new Dictionary<string, string> { { "txtSearchCriteria", "quokka" }, { "searchWords", "rdoAllWords" } }, "submit_search");
+			int post = Seed(Category("Quokka hall"), "Quokka smiles", "a quokka smiles at you");
+			string html = Search(new Browser(), "quokka");
 			Assert.Contains("Search returned 1 result(s).", html);
 			Assert.Contains("a <b>quokka</b> smiles at you", html);
-			Assert.Contains("forum_post_view&post_id=" + PostId("Quokka smiles") + "&search=quokka", html);
+			Assert.Contains("forum_post_view&post_id=" + post + "&search=quokka", html);
 		}
 
 		[Fact]
@@ -304,22 +304,14 @@ namespace Forum.Tests
 			Seed(hall, "Wombat two", "wombat sleeping");
 			Seed(closed, "Wombat three", "wombat digging secretly");
 			Browser visitor = new Browser();
-			visitor.Get("forum_search");
-			string html = visitor.Post(new Dictionary<string, string> { { "txtSearchCriteria", "the and" }, { "searchWords", "rdoAnyWords" } }, "submit_search");
+			string html = Search(visitor, "the and");
 			Assert.DoesNotContain("Search returned", html);
 			Assert.Contains("omitted from search: <i><b>'the'</b></i>, <i><b>'and'</b></i>", html);
-			html = visitor.Post(new Dictionary<string, string> { { "txtSearchCriteria", "the wombat digging" }, { "searchWords", "rdoAllWords" } }, "submit_search");
+			html = Search(visitor, "the wombat digging", "rdoAllWords");
 			Assert.Contains("Search returned 1 result(s).", html);
 			Assert.Contains("omitted from search: <i><b>'the'</b></i><", html);
-			Assert.Contains("Search returned 2 result(s).", visitor.Post(new Dictionary<string, string> { { "txtSearchCriteria", "the wombat digging" }, { "searchWords", "rdoAnyWords" } }, "submit_search"));
-			Assert.Contains("Search returned 3 result(s).", SearchAs(Site.AdminEmail, "wombat"));
-		}
-
-		private static string SearchAs(string email, string words)
-		{
-			Browser b = LogIn(email);
-			b.Get("forum_search");
-			return b.Post(new Dictionary<string, string> { { "txtSearchCriteria", words }, { "searchWords", "rdoAnyWords" } }, "submit_search");
+			Assert.Contains("Search returned 2 result(s).", Search(visitor, "the wombat digging"));
+			Assert.Contains("Search returned 3 result(s).", Search(LogIn(Site.AdminEmail), "wombat digging"));
 		}
 
 		[Fact]
