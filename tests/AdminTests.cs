@@ -113,7 +113,7 @@ namespace Forum.Tests
 			Assert.Equal("1", Value("select count(*) from forum_thread where ID = ?", tc));
 		}
 
-		[Fact(Skip = "needs forum_threads.ascx (issue 4)")]
+		[Fact]
 		public void CategoryPageMovesAndDeletesThreadsWithTheirCounts()
 		{
 			int from = Category("Adm5 from"), to = Category("Adm5 to");
@@ -134,7 +134,7 @@ namespace Forum.Tests
 			Assert.Equal("0 0", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", from));
 		}
 
-		[Fact(Skip = "needs forum_threads.ascx (issue 4)")]
+		[Fact]
 		public void NewCategoryComesNextInOrderAndInheritsTheParentsGroup()
 		{
 			int p = Category("Adm5 new parent", 0, 91, true, true);
@@ -164,7 +164,7 @@ namespace Forum.Tests
 			Assert.Equal("0", Value("select count(*) from forum_group where CategoryId = (select ID from forum_category where title = 'Adm5 lone child')"));
 		}
 
-		[Fact(Skip = "needs forum_threads.ascx (issue 4)")]
+		[Fact]
 		public void EditThreadChangesTheTitleAndGoesBackToTheCategory()
 		{
 			int c = Category("Adm5 edit thread category");
@@ -225,7 +225,7 @@ namespace Forum.Tests
 			Assert.DoesNotContain("Posts are waiting for approval", moderator.Get("forum_moderate_posts&category_id=" + c));
 		}
 
-		[Fact(Skip = "needs forum_threads.ascx (issue 4)")]
+		[Fact]
 		public void CategoryPermissionsAddChangeAndRemoveGroupMembers()
 		{
 			int c = Category("Adm5 private", 0, 94, false, true);
