@@ -55,7 +55,7 @@ namespace fentedor.forum{
 				{
 					this.Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login");
 				}catch{}
-				
+				return;
 			}
 
 			if(action.Value != "")

@@ -29,6 +29,7 @@ private void Page_PreRender(object sender, System.EventArgs e)
 			catch
 			{
 				Response.Redirect(bin.ConfigMgr.GetPageDirectory()+"member_login&info=please_login");
+				return;
 			}
 
 			try

@@ -66,6 +66,7 @@ namespace fentedor.forum
 				if (member == null)
 				{
 					Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login");
+					return;
 				}
 			}
 			catch

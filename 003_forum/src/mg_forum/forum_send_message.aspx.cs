@@ -127,6 +127,7 @@ namespace fentedor.forum
 						Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login" + "&info=please_login");
 					}
 					catch{}
+					return;
 				}
 			
 				int member_id= int.Parse(Request.QueryString["member_id"]);

@@ -139,6 +139,7 @@ namespace fentedor.forum
 						Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login&info=please_login");
 					}
 					catch{}
+					return;
 				}
 				if(thisPost != null)
 				{					  
