@@ -69,13 +69,6 @@ namespace Forum.Tests
 			return new Browser().LogIn(Email(name), "pw");
 		}
 
-		private static Dictionary<string, string> Fields(params string[] pairs)
-		{
-			Dictionary<string, string> d = new Dictionary<string, string>();
-			for (int i = 0; i < pairs.Length; i += 2)
-				d[pairs[i]] = pairs[i + 1];
-			return d;
-		}
 
 		[Fact]
 		public void CategoriesMoveAndAreDeletedFromTheHomePageByAdminsOnly()
@@ -145,7 +138,7 @@ namespace Forum.Tests
 			Group(p, gu, false, false);
 			Browser admin = Admin();
 			admin.Get("forum_new_category&category_id=" + p);
-			admin.Post(Fields("txtSubject", "Adm5 new child", "postBackBody", "A child <b>category</b>", "ModeratedCheckBox", "on",
+			admin.Post(Site.Fields("txtSubject", "Adm5 new child", "postBackBody", "A child <b>category</b>", "ModeratedCheckBox", "on",
 				"PrivateCheckBox", "on", "InheritCheckBox", "on"));
 			string id = Value("select ID from forum_category where title = 'Adm5 new child'");
 			Assert.EndsWith("forum_threads&category_id=" + id, admin.Url);
@@ -157,10 +150,10 @@ namespace Forum.Tests
 			Group(q, ga, true, false);
 			Group(q, gm, false, true);
 			admin.Get("forum_new_category&category_id=" + q);
-			admin.Post(Fields("txtSubject", "Adm5 open child", "ModeratedCheckBox", "on", "InheritCheckBox", "on"));
+			admin.Post(Site.Fields("txtSubject", "Adm5 open child", "ModeratedCheckBox", "on", "InheritCheckBox", "on"));
 			Assert.Equal(ga.ToString(), Value("select group_concat(MemberId) from forum_group where CategoryId = (select ID from forum_category where title = 'Adm5 open child')"));
 			admin.Get("forum_new_category&category_id=" + p);
-			admin.Post(Fields("txtSubject", "Adm5 lone child"));
+			admin.Post(Site.Fields("txtSubject", "Adm5 lone child"));
 			Assert.Equal("0", Value("select count(*) from forum_group where CategoryId = (select ID from forum_category where title = 'Adm5 lone child')"));
 		}
 
@@ -172,7 +165,7 @@ namespace Forum.Tests
 			Browser admin = Admin();
 			admin.Get("forum_threads&category_id=" + c);
 			Assert.Contains("Adm5 old title", admin.Get("forum_edit_thread&thread_id=" + t));
-			admin.Post(Fields("txtSubject", " Adm5 new title "));
+			admin.Post(Site.Fields("txtSubject", " Adm5 new title "));
 			Assert.EndsWith("forum_threads&category_id=" + c, admin.Url);
 			Assert.Equal("Adm5 new title", Value("select thread_title from forum_thread where ID = ?", t));
 		}
@@ -201,22 +194,22 @@ namespace Forum.Tests
 			Assert.Contains("editThreadTitle(" + first + ",\"Adm5 pending thread\")", html);
 			Assert.Contains("function removePost(", html);
 
-			moderator.Post(Fields("action", "approve", "postid", reply.ToString(), "note", ""));
+			moderator.Post(Site.Fields("action", "approve", "postid", reply.ToString(), "note", ""));
 			Assert.Contains("Your Post Has Been Approved", site.Mail.WaitFor(Email("Adm5Author")));
 			Assert.Equal("0", Value("select pending + 0 from forum_post where ID = ?", reply));
 			Assert.Equal("2 " + reply, Value("select concat(post_count, ' ', last_forum_post_id_fk) from forum_thread where ID = ?", live));
 			Assert.Equal("1 2", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
 			Assert.Equal("1", Value("select post_count from forum_member where ID = ?", author));
 
-			moderator.Post(Fields("action", "edit_thread_title", "postid", first.ToString(), "note", "Adm5 renamed thread"));
-			moderator.Post(Fields("action", "approve", "postid", first.ToString(), "note", ""));
+			moderator.Post(Site.Fields("action", "edit_thread_title", "postid", first.ToString(), "note", "Adm5 renamed thread"));
+			moderator.Post(Site.Fields("action", "approve", "postid", first.ToString(), "note", ""));
 			site.Mail.WaitFor(Email("Adm5Author"));
 			Assert.Equal("0 1 Adm5 renamed thread", Value("select concat(pending, ' ', post_count, ' ', thread_title) from forum_thread where ID = ?", fresh));
 			Assert.Equal("2 3", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
 
-			moderator.Post(Fields("action", "reject", "postid", badReply.ToString(), "note", "Adm5 off topic"));
+			moderator.Post(Site.Fields("action", "reject", "postid", badReply.ToString(), "note", "Adm5 off topic"));
 			Assert.Contains("Adm5 off topic", site.Mail.WaitFor(Email("Adm5Author")));
-			moderator.Post(Fields("action", "reject", "postid", badFirst.ToString(), "note", "Adm5 duplicate"));
+			moderator.Post(Site.Fields("action", "reject", "postid", badFirst.ToString(), "note", "Adm5 duplicate"));
 			Assert.Contains("Adm5 duplicate", site.Mail.WaitFor(Email("Adm5Author")));
 			Assert.Equal("0", Value("select count(*) from forum_post where ID in (?, ?)", badReply, badFirst));
 			Assert.Equal("0", Value("select count(*) from forum_thread where ID = ?", badThread));
@@ -236,15 +229,15 @@ namespace Forum.Tests
 			Assert.Contains("id=\"member_" + t + "\" onclick=\"updateUser(" + t + ")\" >", html);
 			Assert.Contains("function updateUser(", html);
 
-			admin.Post(Fields("user_id", t.ToString(), "admin", "false", "moderator", "false", "group_member", "true"));
+			admin.Post(Site.Fields("user_id", t.ToString(), "admin", "false", "moderator", "false", "group_member", "true"));
 			Assert.Equal("0 0", Value("select concat(IsAdmin, ' ', IsModerator) from forum_group where CategoryId = ? and MemberId = ?", c, t));
 			Assert.Contains("id=\"member_" + t + "\" onclick=\"updateUser(" + t + ")\" checked>", admin.Html);
 			Assert.Contains("Adm5 secret thread", As("Adm5Team").Get("forum_threads&category_id=" + c));
 
-			admin.Post(Fields("user_id", t.ToString(), "admin", "false", "moderator", "true", "group_member", "true"));
+			admin.Post(Site.Fields("user_id", t.ToString(), "admin", "false", "moderator", "true", "group_member", "true"));
 			Assert.Equal("0 1", Value("select concat(IsAdmin, ' ', IsModerator) from forum_group where CategoryId = ? and MemberId = ?", c, t));
 			Assert.Contains("1 moderator(s)", admin.Html);
-			admin.Post(Fields("user_id", t.ToString(), "admin", "false", "moderator", "false", "group_member", "false"));
+			admin.Post(Site.Fields("user_id", t.ToString(), "admin", "false", "moderator", "false", "group_member", "false"));
 			Assert.Equal("0", Value("select count(*) from forum_group where CategoryId = ? and MemberId = ?", c, t));
 		}
 
@@ -254,12 +247,12 @@ namespace Forum.Tests
 			int both = Member("Quillon", "Quillcorp"), name = Member("Quillonia", "Elsewhere"), company = Member("Brannock", "Quillcorp");
 			Browser admin = Admin();
 			admin.Get("admin/admin_users");
-			string html = admin.Post(Fields("firstNameSearchTextBox", "Quillon", "companyTextBox", "Quillcorp", "conditionButtonList", "AND"), "action_search");
+			string html = admin.Post(Site.Fields("firstNameSearchTextBox", "Quillon", "companyTextBox", "Quillcorp", "conditionButtonList", "AND"), "action_search");
 			Func<int, string> row = id => "admin_user_edit&user_id=" + id + "\"";
 			Assert.Contains(row(both), html);
 			Assert.DoesNotContain(row(name), html);
 			Assert.DoesNotContain(row(company), html);
-			html = admin.Post(Fields("firstNameSearchTextBox", "Quillon", "companyTextBox", "Quillcorp", "conditionButtonList", "OR"), "action_search");
+			html = admin.Post(Site.Fields("firstNameSearchTextBox", "Quillon", "companyTextBox", "Quillcorp", "conditionButtonList", "OR"), "action_search");
 			Assert.Contains(row(both), html);
 			Assert.Contains(row(name), html);
 			Assert.Contains(row(company), html);
@@ -267,23 +260,23 @@ namespace Forum.Tests
 
 			// sorting by company, then the other way
 			string sort = Regex.Match(html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">Company<").Groups[1].Value;
-			html = admin.Post(Fields("__EVENTTARGET", sort));
+			html = admin.Post(Site.Fields("__EVENTTARGET", sort));
 			Assert.True(html.IndexOf(row(name)) < html.IndexOf(row(company)));
-			html = admin.Post(Fields("__EVENTTARGET", sort));
+			html = admin.Post(Site.Fields("__EVENTTARGET", sort));
 			Assert.True(html.IndexOf(row(name)) > html.IndexOf(row(company)));
 
-			html = admin.Post(Fields("scopeCheckBox", "on"), "action_search");
+			html = admin.Post(Site.Fields("scopeCheckBox", "on"), "action_search");
 			Assert.Contains(row(1), html.Substring(0, html.IndexOf("Logged In Members")));
 			Assert.Contains("Administrator</a>", html.Substring(html.IndexOf("Logged In Members")));
 
-			admin.Post(Fields("action", "user_active", "user_id", name.ToString()));
-			admin.Post(Fields("action", "user_team_member", "user_id", name.ToString()));
+			admin.Post(Site.Fields("action", "user_active", "user_id", name.ToString()));
+			admin.Post(Site.Fields("action", "user_team_member", "user_id", name.ToString()));
 			Assert.Equal("0 1 0 team_member.gif", Value("select concat(active, ' ', team_member, ' ', admin, ' ', forum_avatar) from forum_member where ID = ?", name));
-			admin.Post(Fields("action", "user_admin", "user_id", name.ToString()));
+			admin.Post(Site.Fields("action", "user_admin", "user_id", name.ToString()));
 			Assert.Equal("1 forum_admin.gif", Value("select concat(admin, ' ', forum_avatar) from forum_member where ID = ?", name));
 
 			Site.Insert("insert into forum_watch (member_id_fk, forum_category_id_fk, forum_thread_id_fk) values (?, 1, 0)", company);
-			html = admin.Post(Fields("action", "user_delete", "user_id", company.ToString()));
+			html = admin.Post(Site.Fields("action", "user_delete", "user_id", company.ToString()));
 			Assert.Equal("0", Value("select count(*) from forum_member where ID = ?", company));
 			Assert.Equal("0", Value("select count(*) from forum_watch where member_id_fk = ?", company));
 			Assert.DoesNotContain(row(company), html);
@@ -297,7 +290,7 @@ namespace Forum.Tests
 			Site.Scalar("update forum_member set forum_avatar = 'team_member.gif' where ID = ?", u);
 			Browser admin = Admin();
 			string page = "admin/admin_user_edit&user_id=" + u;
-			Func<string, string[], string> post = (button, fields) => { admin.Get(page); return admin.Post(Fields(fields), button); };
+			Func<string, string[], string> post = (button, fields) => { admin.Get(page); return admin.Post(Site.Fields(fields), button); };
 			Assert.Contains("src=\"/images/users/team_member.gif\"", admin.Get(page));
 
 			Assert.Contains("already used by another member", post("submit_update_account", new[] { "account_email", Email("Adm5Taken") }));
@@ -321,8 +314,8 @@ namespace Forum.Tests
 		{
 			Browser admin = Admin();
 			admin.Get("admin/admin_webLog");
-			Assert.Contains("LOG TEST by user Administrator", admin.Post(Fields(), "action_test_log"));
-			string html = admin.Post(Fields(), "action_clear_log");
+			Assert.Contains("LOG TEST by user Administrator", admin.Post(Site.Fields(), "action_test_log"));
+			string html = admin.Post(Site.Fields(), "action_clear_log");
 			Assert.Contains("LOG CLEARED by user Administrator", html);
 			Assert.DoesNotContain("LOG TEST", html);
 			Assert.Contains("<td>info</td>", html);
@@ -344,8 +337,8 @@ namespace Forum.Tests
 
 			// the admin picks a gallery image for a member from Edit User: the member's avatar is named from images/users/
 			admin.Get("admin/admin_user_edit&user_id=" + u);
-			admin.Post(Fields(), "action_browse");
-			admin.Post(Fields("SelectedImageName", "../avatars/avatar2.gif"), "selectButton");
+			admin.Post(Site.Fields(), "action_browse");
+			admin.Post(Site.Fields("SelectedImageName", "../avatars/avatar2.gif"), "selectButton");
 			Assert.EndsWith("admin/admin_user_edit&user_id=" + u, admin.Url);
 			Assert.Contains("src=\"/images/users/../avatars/avatar2.gif\"", admin.Html);
 
@@ -353,17 +346,17 @@ namespace Forum.Tests
 			MemoryStream jpg = new MemoryStream();
 			using (Bitmap b = new Bitmap(300, 150))
 				b.Save(jpg, ImageFormat.Jpeg);
-			admin.Post(Fields(), "action_browse");
-			html = admin.Post(Fields(), "uploadButton", new Dictionary<string, byte[]> { { "UploadFile|me.jpg", jpg.ToArray() } });
+			admin.Post(Site.Fields(), "action_browse");
+			html = admin.Post(Site.Fields(), "uploadButton", new Dictionary<string, byte[]> { { "UploadFile|me.jpg", jpg.ToArray() } });
 			Assert.Contains("Uploaded Sucessfully", html);
-			admin.Post(Fields(), "selectButton");
+			admin.Post(Site.Fields(), "selectButton");
 			string file = Value("select forum_avatar from forum_member where ID = ?", u);
 			Assert.Matches("^[0-9a-f-]{36}\\.jpg$", file);
 			using (Image saved = Image.FromFile(Path.Combine(Site.WebRoot, "images", "users", file)))
 				Assert.Equal("100x50", saved.Width + "x" + saved.Height);
 			Assert.Equal(adminAvatar, Value("select forum_avatar from forum_member where ID = 1"));
 
-			Assert.Contains("Invalid file type", member.Post(Fields(), "uploadButton", new Dictionary<string, byte[]> { { "UploadFile|me.txt", new byte[] { 65 } } }));
+			Assert.Contains("Invalid file type", member.Post(Site.Fields(), "uploadButton", new Dictionary<string, byte[]> { { "UploadFile|me.txt", new byte[] { 65 } } }));
 		}
 
 		[Fact]

@@ -28,13 +28,6 @@ namespace Forum.Tests
 				first, last, email, Guid.NewGuid().ToString(), hideEmail, allowMessaging);
 		}
 
-		private static Dictionary<string, string> Fields(params string[] idValue)
-		{
-			Dictionary<string, string> fields = new Dictionary<string, string>();
-			for (int i = 0; i < idValue.Length; i += 2)
-				fields[idValue[i]] = idValue[i + 1];
-			return fields;
-		}
 
 		private static string Text(string html)
 		{
@@ -47,9 +40,9 @@ namespace Forum.Tests
 			string email = NewEmail("register");
 			Browser visitor = new Browser();
 			visitor.Get("member_login");
-			visitor.Post(Fields(), "registerButton");
+			visitor.Post(Site.Fields(), "registerButton");
 			Assert.Contains("register_email", visitor.Html);
-			visitor.Post(Fields("register_email", email, "register_name_first", "Regina", "register_name_last", "Reg", "register_website_url", "regina.test"), "submit_register");
+			visitor.Post(Site.Fields("register_email", email, "register_name_first", "Regina", "register_name_last", "Reg", "register_website_url", "regina.test"), "submit_register");
 			Assert.Contains("Thank you for registering", visitor.Html);
 			Assert.Equal("http://regina.test", Site.Scalar("select website_url from forum_member where email = ?", email));
 
@@ -71,13 +64,13 @@ namespace Forum.Tests
 			NewMember(email, "Taken");
 			Browser visitor = new Browser();
 			visitor.Get("member_login&info=register");
-			visitor.Post(Fields("register_email", email, "register_name_first", "Other"), "submit_register");
+			visitor.Post(Site.Fields("register_email", email, "register_name_first", "Other"), "submit_register");
 			Assert.Contains("That email address is already registered.", visitor.Html);
 			Assert.Equal(1L, Site.Scalar("select count(*) from forum_member where email = ?", email));
 
-			visitor.Post(Fields("register_email", "not an email", "register_name_first", "Other"), "submit_register");
+			visitor.Post(Site.Fields("register_email", "not an email", "register_name_first", "Other"), "submit_register");
 			Assert.Contains("Please enter a valid email address.", visitor.Html);
-			visitor.Post(Fields("register_email", NewEmail("noname"), "register_name_first", ""), "submit_register");
+			visitor.Post(Site.Fields("register_email", NewEmail("noname"), "register_name_first", ""), "submit_register");
 			Assert.Contains("Please enter your name.", visitor.Html);
 			Assert.DoesNotContain("Thank you for registering", visitor.Html);
 		}
@@ -91,7 +84,7 @@ namespace Forum.Tests
 			member.Get("member_account");
 			Assert.Contains("member_login&info=please_login", member.Url);
 			Assert.Contains("Please log in to continue.", member.Html);
-			member.Post(Fields("login_email", email, "login_password", "secret"), "submit_login");
+			member.Post(Site.Fields("login_email", email, "login_password", "secret"), "submit_login");
 			Assert.EndsWith("member_account", member.Url);
 			Assert.Contains(">My Account<", member.Html);
 			Assert.DoesNotContain("admin/admin_users", member.Html);
@@ -99,7 +92,7 @@ namespace Forum.Tests
 
 			member.Get("member_login");
 			Assert.Matches("logged in as <span[^>]*>Logan</span>", member.Html);
-			member.Post(Fields(), "submit_logout");
+			member.Post(Site.Fields(), "submit_logout");
 			Assert.EndsWith("member_login", member.Url);
 			Assert.Contains(">Log in<", member.Html);
 			Assert.DoesNotContain(">My Account<", member.Html);
@@ -127,7 +120,7 @@ namespace Forum.Tests
 			NewMember(email, "Lost");
 			Browser visitor = new Browser();
 			visitor.Get("member_password");
-			visitor.Post(Fields("member_email", email), "submit_password");
+			visitor.Post(Site.Fields("member_email", email), "submit_password");
 			Assert.Contains("Your password has been sent", visitor.Html);
 			string mail = site.Mail.WaitFor(email);
 			Assert.Contains("Password: secret", mail);
@@ -140,7 +133,7 @@ namespace Forum.Tests
 		{
 			Browser visitor = new Browser();
 			visitor.Get("member_password");
-			visitor.Post(Fields("member_email", NewEmail("nobody")), "submit_password");
+			visitor.Post(Site.Fields("member_email", NewEmail("nobody")), "submit_password");
 			Assert.Contains("No member is registered with that email address.", visitor.Html);
 			Assert.DoesNotContain("Your password has been sent", visitor.Html);
 
@@ -149,7 +142,7 @@ namespace Forum.Tests
 			site.Mail.Refuse = true;
 			try
 			{
-				visitor.Post(Fields("member_email", email), "submit_password");
+				visitor.Post(Site.Fields("member_email", email), "submit_password");
 			}
 			finally
 			{
@@ -170,24 +163,24 @@ namespace Forum.Tests
 			member.Get("member_account");
 			Assert.Contains("value=\"Ann\"", member.Html);
 			Assert.Contains("/images/users/ann.gif", member.Html);
-			member.Post(Fields("account_name_first", "Anna", "account_name_last", "Count", "account_company", "Acme", "account_website_url", "http://anna.test",
+			member.Post(Site.Fields("account_name_first", "Anna", "account_name_last", "Count", "account_company", "Acme", "account_website_url", "http://anna.test",
 				"account_email", newEmail, "chkHideEmail", "on"), "submit_update_account");
 			Assert.Contains("Your account has been updated.", member.Html);
 			Assert.Equal("Anna|Count|Acme|http://anna.test|" + newEmail + "|1|0",
 				Site.Scalar("select concat_ws('|', name_first, name_last, company, website_url, email, hide_email, allow_messaging) from forum_member where id = ?", id));
 
-			member.Post(Fields("account_name_first", "Anna", "account_email", newEmail, "account_password1", "newpass", "account_password2", "newpass"), "submit_update_password");
+			member.Post(Site.Fields("account_name_first", "Anna", "account_email", newEmail, "account_password1", "newpass", "account_password2", "newpass"), "submit_update_password");
 			Assert.Contains("Your password has been changed.", member.Html);
 			Assert.Contains(">My Account<", new Browser().LogIn(newEmail, "newpass").Html);
 
-			member.Post(Fields(), "Button3");
+			member.Post(Site.Fields(), "Button3");
 			Assert.Equal("", Site.Scalar("select forum_avatar from forum_member where id = ?", id));
 			Assert.Contains("/images/none.gif", member.Html);
 
 			// the avatar page is written under another issue: only where the button leads is checked
 			try
 			{
-				member.Post(Fields(), "action_browse");
+				member.Post(Site.Fields(), "action_browse");
 			}
 			catch (Xunit.Sdk.TrueException)
 			{
@@ -203,13 +196,13 @@ namespace Forum.Tests
 			NewMember(taken, "Taken");
 			Browser member = new Browser().LogIn(email, "secret");
 			member.Get("member_account");
-			member.Post(Fields("account_name_first", "Rule", "account_email", taken), "submit_update_account");
+			member.Post(Site.Fields("account_name_first", "Rule", "account_email", taken), "submit_update_account");
 			Assert.Contains("That email address is already registered.", member.Html);
 
-			member.Post(Fields("account_email", email, "account_name_first", "", "account_name_last", "", "chkHideEmail", "on"), "submit_update_account");
+			member.Post(Site.Fields("account_email", email, "account_name_first", "", "account_name_last", "", "chkHideEmail", "on"), "submit_update_account");
 			Assert.DoesNotContain("Your account has been updated.", member.Html);
 
-			member.Post(Fields("account_name_first", "Rule", "account_email", email, "account_password1", "one", "account_password2", "two"), "submit_update_password");
+			member.Post(Site.Fields("account_name_first", "Rule", "account_email", email, "account_password1", "one", "account_password2", "two"), "submit_update_password");
 			Assert.Contains("The two passwords do not match.", member.Html);
 			Assert.DoesNotContain("Your password has been changed.", member.Html);
 			Assert.Equal(email + "|Rule|secret|0", Site.Scalar("select concat_ws('|', email, name_first, password, hide_email) from forum_member where id = ?", id));
@@ -223,9 +216,9 @@ namespace Forum.Tests
 			int other = NewMember(NewEmail("sigother"), "Other");
 			Browser member = new Browser().LogIn(email, "secret");
 			member.Get("member_account");
-			member.Post(Fields(), "signatureButton");
+			member.Post(Site.Fields(), "signatureButton");
 			Assert.EndsWith("forum_signature", member.Url);
-			member.Post(Fields("postBackBody", "Yours, <b>Sig</b>"), "submit_signature");
+			member.Post(Site.Fields("postBackBody", "Yours, <b>Sig</b>"), "submit_signature");
 			Assert.EndsWith("member_account", member.Url);
 			Assert.Contains("Yours, <b>Sig</b>", member.Html);
 			Assert.Equal("Yours, <b>Sig</b>", Site.Scalar("select signature from forum_member where id = ?", id));
@@ -280,11 +273,11 @@ namespace Forum.Tests
 			Browser member = new Browser();
 			member.Get("forum_send_message&member_id=" + to);
 			Assert.Contains("member_login&info=please_login", member.Url);
-			member.Post(Fields("login_email", email, "login_password", "secret"), "submit_login");
+			member.Post(Site.Fields("login_email", email, "login_password", "secret"), "submit_login");
 			Assert.EndsWith("forum_send_message&member_id=" + to, member.Url);
 			Assert.Contains("Receiver", member.Html);
 
-			member.Post(Fields("txtSubject", "Hello there", "postBackBody", "A private <i>word</i>"), "sendButton");
+			member.Post(Site.Fields("txtSubject", "Hello there", "postBackBody", "A private <i>word</i>"), "sendButton");
 			Assert.Contains("Your message has been sent to Receiver", member.Html);
 			string mail = site.Mail.WaitFor(toEmail);
 			Assert.Contains("Hello there", mail);
@@ -293,14 +286,14 @@ namespace Forum.Tests
 			Assert.Matches("(?i)content-id: <reply_button.gif>", mail);
 			Assert.DoesNotContain("[REPLACE_", mail);
 
-			member.Post(Fields(), "returnButton");
+			member.Post(Site.Fields(), "returnButton");
 			Assert.EndsWith("forum_profile&id=" + to, member.Url);
 
 			member.Get("forum_send_message&member_id=" + to);
 			site.Mail.Refuse = true;
 			try
 			{
-				member.Post(Fields("txtSubject", "Lost", "postBackBody", "never sent"), "sendButton");
+				member.Post(Site.Fields("txtSubject", "Lost", "postBackBody", "never sent"), "sendButton");
 			}
 			finally
 			{

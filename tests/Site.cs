@@ -66,6 +66,15 @@ namespace Forum.Tests
 			}
 		}
 
+		// Form fields by id from id, value pairs.
+		public static Dictionary<string, string> Fields(params string[] idValue)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			for (int i = 0; i < idValue.Length; i += 2)
+				fields[idValue[i]] = idValue[i + 1];
+			return fields;
+		}
+
 		// Runs an insert and gives back the new row's id.
 		public static int Insert(string sql, params object[] args)
 		{
