@@ -5,8 +5,8 @@
 // It takes the connection strings as the code writes them (a provider= key is dropped) and changes only what
 // SQL Server and MariaDB do differently for the SQL this code sends: "SELECT top N ...", "exec proc ?, ?",
 // a UNION ordered by a table-qualified column (MariaDB wants the bare name) and count(*) given back by
-// ExecuteScalar as Int32. OLE DB gives a connection back when its object is collected;
-// the DAOs never close theirs, so here Open() checks the server and each command takes a pooled connection
+// ExecuteScalar as Int32. OLE DB holds a connection from Open() to Close(); the DAOs keep theirs open until
+// the page that made them unloads, so here Open() checks the server and each command takes a pooled connection
 // only while it runs.
 using System.Collections;
 using System.Text.RegularExpressions;

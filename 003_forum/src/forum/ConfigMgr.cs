@@ -34,6 +34,17 @@ namespace fentedor.bin
             return null;
         }
 
+        /// <summary>
+        /// A DAO opens its connection when it is made and keeps it: it is closed when the page that made the DAO unloads.
+        /// </summary>
+        public static void CloseOnPageUnload(System.Data.OleDb.OleDbConnection connection)
+        {
+            if(HttpContext.Current != null && HttpContext.Current.Handler is System.Web.UI.Page)
+            {
+                ((System.Web.UI.Page)HttpContext.Current.Handler).Unload += delegate { try{connection.Close();}catch{} };
+            }
+        }
+
         public static string GetForumTitle()
         {
             try

@@ -11,6 +11,7 @@ public class Forum_MemberDAO : Forum_MemberDS {
 
 	public Forum_MemberDAO() {
 		connection = new OleDbConnection(ConfigMgr.GetConnectionString());
+		ConfigMgr.CloseOnPageUnload(connection);
 		try {
 			connection.Open();
 		}

@@ -13,6 +13,7 @@ namespace fentedor.forum.DAL.DAO
 		public Forum_WatchDAO()
 		{
 			connection = new OleDbConnection(ConfigMgr.GetConnectionString());
+			ConfigMgr.CloseOnPageUnload(connection);
 			try
 			{
 				connection.Open();

@@ -16,6 +16,7 @@ namespace fentedor.forum.DAL.DAO
 		public Forum_PostDAO()
 		{
 			connection = new OleDbConnection(bin.ConfigMgr.GetConnectionString());
+			bin.ConfigMgr.CloseOnPageUnload(connection);
 			try{connection.Open();}catch{}
 		}
 

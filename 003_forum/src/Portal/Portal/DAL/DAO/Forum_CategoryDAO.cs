@@ -21,6 +21,7 @@ namespace fentedor.forum.DAL.DAO
         public Forum_CategoryDAO()
         {
             connection = new OleDbConnection(ConfigMgr.GetConnectionString());
+            ConfigMgr.CloseOnPageUnload(connection);
             try
             {
                 connection.Open();

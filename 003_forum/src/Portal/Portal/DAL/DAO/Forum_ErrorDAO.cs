@@ -17,6 +17,7 @@ namespace fentedor.forum.DAL.DAO
 		public Forum_ErrorDAO()
 		{
             connection = new OleDbConnection(ConfigMgr.GetConnectionString());
+            ConfigMgr.CloseOnPageUnload(connection);
             try
             {
                 connection.Open();
