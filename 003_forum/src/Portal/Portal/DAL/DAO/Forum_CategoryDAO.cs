@@ -75,6 +75,8 @@ namespace fentedor.forum.DAL.DAO
                         else
                             catID = rw2.parent_category_id_fk;
                     }
+                    else
+                        break;
                 }
 
                 handleNulls();
@@ -121,6 +123,8 @@ namespace fentedor.forum.DAL.DAO
                         else
                             category_id = rw.parent_category_id_fk;
                     }
+                    else
+                        break;
                 }
 
                 handleNulls();
