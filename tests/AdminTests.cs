@@ -77,20 +77,25 @@ namespace Forum.Tests
 			int a = Category("Adm5 A", p, 0), b = Category("Adm5 B", p, 1), c = Category("Adm5 C", p, 2);
 			Func<string> order = () => Value("select group_concat(ID order by display_order) from forum_category where parent_category_id_fk = ?", p);
 			Browser admin = Admin();
-			Assert.Contains("forum&action=move_up&categoryid=" + p + "\"", admin.Get("forum"));
+			Assert.Contains("forum&action=move_up&categoryid=" + p + "&token=", admin.Get("forum"));
+			string token = "&token=" + admin.Token();
 			Browser visitor = new Browser();
 			Assert.DoesNotContain("action=move_up", visitor.Get("forum"));
 			visitor.Get("forum&action=move_up&categoryid=" + b);
 			Assert.Equal(a + "," + b + "," + c, order());
 
-			// the first can't go up nor the last down; the others swap places with their neighbour
-			admin.Get("forum&action=move_up&categoryid=" + a);
-			Assert.EndsWith("mg_forum_control=forum", admin.Url);
-			admin.Get("forum&action=move_down&categoryid=" + c);
+			// a link without the session's token (not one of the forum's pages) moves nothing
+			admin.Get("forum&action=move_up&categoryid=" + b);
 			Assert.Equal(a + "," + b + "," + c, order());
-			admin.Get("forum&action=move_up&categoryid=" + c);
+
+			// the first can't go up nor the last down; the others swap places with their neighbour
+			admin.Get("forum&action=move_up&categoryid=" + a + token);
+			Assert.EndsWith("mg_forum_control=forum", admin.Url);
+			admin.Get("forum&action=move_down&categoryid=" + c + token);
+			Assert.Equal(a + "," + b + "," + c, order());
+			admin.Get("forum&action=move_up&categoryid=" + c + token);
 			Assert.Equal(a + "," + c + "," + b, order());
-			admin.Get("forum&action=move_down&categoryid=" + a);
+			admin.Get("forum&action=move_down&categoryid=" + a + token);
 			Assert.Equal(c + "," + a + "," + b, order());
 
 			// recursive=true takes the category's threads and posts with it, false leaves them
@@ -98,12 +103,16 @@ namespace Forum.Tests
 			int tb = Thread(b, m, "Adm5 thread in B", false, 1), tc = Thread(c, m, "Adm5 thread in C", false, 1);
 			Post(tb, b, m, "in B", false);
 			Post(tc, c, m, "in C", false);
-			admin.Get("forum&action=delete&categoryid=" + b + "&recursive=true");
-			admin.Get("forum&action=delete&categoryid=" + c + "&recursive=false");
+			admin.Get("forum&action=delete&categoryid=" + b + "&recursive=true" + token);
+			admin.Get("forum&action=delete&categoryid=" + c + "&recursive=false" + token);
 			Assert.Equal(a.ToString(), order());
 			Assert.Equal("0", Value("select count(*) from forum_post where forum_thread_id_fk = ?", tb));
 			Assert.Equal("0", Value("select count(*) from forum_thread where ID = ?", tb));
 			Assert.Equal("1", Value("select count(*) from forum_thread where ID = ?", tc));
+
+			// the thread left behind is deleted from its category's page, opened before the category went
+			admin.Get("forum_threads&category_id=" + c + "&action=delete_thread&threadid=" + tc + "&recursive=true" + token);
+			Assert.Equal("0", Value("select count(*) from forum_thread where ID = ?", tc));
 		}
 
 		[Fact]
@@ -117,12 +126,14 @@ namespace Forum.Tests
 			Post(gone, from, m, "three", false);
 			Site.Scalar("update forum_category set thread_count = 2, post_count = 3 where ID = ?", from);
 			Browser admin = Admin();
-			admin.Get("forum_threads&category_id=" + from + "&action=move_thread&threadid=" + t + "&categoryid=" + to);
+			admin.Get("forum_threads&category_id=" + from);
+			string token = "&token=" + admin.Token();
+			admin.Get("forum_threads&category_id=" + from + "&action=move_thread&threadid=" + t + "&categoryid=" + to + token);
 			Assert.EndsWith("forum_threads&category_id=" + from, admin.Url);
 			Assert.Equal(to.ToString(), Value("select forum_category_id_fk from forum_thread where ID = ?", t));
 			Assert.Equal("1 1", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", from));
 			Assert.Equal("1 2", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", to));
-			admin.Get("forum_threads&category_id=" + from + "&action=delete_thread&threadid=" + gone + "&recursive=true");
+			admin.Get("forum_threads&category_id=" + from + "&action=delete_thread&threadid=" + gone + "&recursive=true" + token);
 			Assert.Equal("0", Value("select count(*) from forum_post where forum_thread_id_fk = ?", gone));
 			Assert.Equal("0 0", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", from));
 		}

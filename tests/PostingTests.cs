@@ -229,8 +229,10 @@ namespace Forum.Tests
 			Assert.DoesNotContain("removePost(" + reply + ")", html);
 			InOrder(a.Post(new Dictionary<string, string> { { "ddl_order", "new" } }), "Answering words", "Opening words");
 
-			Assert.Contains("Answering words", a.Get("forum_posts&thread_id=" + ThreadOf(first) + "&action=delete&postid=" + reply));
-			Assert.DoesNotContain("Answering words", b.Get("forum_posts&thread_id=" + ThreadOf(first) + "&action=delete&postid=" + reply));
+			string delete = "forum_posts&thread_id=" + ThreadOf(first) + "&action=delete&postid=" + reply + "&token=";
+			Assert.Contains("Answering words", a.Get(delete + a.Token()));
+			Assert.Contains("Answering words", b.Get(delete));
+			Assert.DoesNotContain("Answering words", b.Get(delete + b.Token()));
 
 			int closed = Category("Reading back room", 0, "is_private");
 			Site.Scalar("update forum_thread set forum_category_id_fk = ? where ID = ?", closed, ThreadOf(first));
@@ -379,7 +381,8 @@ namespace Forum.Tests
 				Assert.Equal("2/1/" + reply, Counts(c));
 			Assert.Contains("title=\"View member profile\">Administrator</a>", admin.Get("forum_threads&category_id=" + top));
 
-			admin.Get("forum_posts&thread_id=" + thread + "&action=delete&postid=" + reply);
+			admin.Get("forum_posts&thread_id=" + thread);
+			admin.Get("forum_posts&thread_id=" + thread + "&action=delete&postid=" + reply + "&token=" + admin.Token());
 			Assert.Equal("1/" + first, ThreadCounts(thread));
 			foreach (int c in new[] { hall, middle, top })
 				Assert.Equal("1/1/" + first, Counts(c));

@@ -145,6 +145,12 @@ namespace Forum.Tests
 			return Show(client.PostAsync(new Uri(new Uri(Url), action), form).Result);
 		}
 
+		// The token of the session that the action links of the page (delete, move) carry.
+		public string Token()
+		{
+			return Regex.Match(Html, "token=([0-9A-F]+)").Groups[1].Value;
+		}
+
 		public Browser LogIn(string email, string password)
 		{
 			Get("member_login");

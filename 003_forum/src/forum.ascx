@@ -4,7 +4,7 @@
 	function removeCategory(id) {
 		if (confirm('Delete this category?')) {
 			var recursive = confirm('Also delete its threads and posts?\n(OK = yes, Cancel = keep them)');
-			location.href = '<%=pageDirectory%>forum&action=delete&categoryid=' + id + '&recursive=' + recursive;
+			location.href = '<%=pageDirectory%>forum&action=delete&categoryid=' + id + '&recursive=' + recursive + '&token=<%=actionToken%>';
 		}
 	}
 </script>
@@ -40,8 +40,8 @@
 		</asp:TemplateColumn>
 		<asp:TemplateColumn HeaderText="Admin">
 			<ItemTemplate>
-				<a href="<%# pageDirectory %>forum&action=move_up&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>" title="Move up"><img src="<%# imageDirectory %>arrow_up.gif" border="0" alt="Move up"></a>
-				<a href="<%# pageDirectory %>forum&action=move_down&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>" title="Move down"><img src="<%# imageDirectory %>arrow_down.gif" border="0" alt="Move down"></a>
+				<a href="<%# pageDirectory %>forum&action=move_up&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>&token=<%# actionToken %>" title="Move up"><img src="<%# imageDirectory %>arrow_up.gif" border="0" alt="Move up"></a>
+				<a href="<%# pageDirectory %>forum&action=move_down&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>&token=<%# actionToken %>" title="Move down"><img src="<%# imageDirectory %>arrow_down.gif" border="0" alt="Move down"></a>
 				<a href="javascript:removeCategory(<%# DataBinder.Eval(Container.DataItem, "ID") %>)" title="Delete"><img src="<%# imageDirectory %>delete_button.gif" border="0" alt="Delete"></a>
 			</ItemTemplate>
 		</asp:TemplateColumn>

@@ -166,7 +166,7 @@ namespace fentedor.forum
 					try
 					{
 						string action = Request.QueryString["action"];
-						if(action != null)
+						if(action != null && Request.QueryString["token"] == actionToken)
 						{
 							int categoryid = int.Parse(Request.QueryString["categoryid"]);
 							switch (action)

@@ -3,7 +3,7 @@
 <script language="javascript">
 	function removePost(id) {
 		if (confirm('Delete this post?')) {
-			location.href = '<%=pageDirectory%>forum_posts&thread_id=' + document.getElementById('<%=thread_id_input.ClientID%>').value + '&action=delete&postid=' + id;
+			location.href = '<%=pageDirectory%>forum_posts&thread_id=' + document.getElementById('<%=thread_id_input.ClientID%>').value + '&action=delete&postid=' + id + '&token=<%=actionToken%>';
 		}
 	}
 </script>

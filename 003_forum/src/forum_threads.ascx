@@ -1,7 +1,7 @@
 <%@ Control Language="c#" AutoEventWireup="false" Inherits="fentedor.forum.forum_threads" %>
 <%@ Register TagPrefix="forum" TagName="navbar" Src="controls/ForumNavBar.ascx" %>
 <script language="javascript">
-	var categoryPage = '<%=pageDirectory%>forum_threads&category_id=<%=Server.UrlEncode(Request.QueryString["category_id"])%>';
+	var categoryPage = '<%=pageDirectory%>forum_threads&category_id=<%=Server.UrlEncode(Request.QueryString["category_id"])%>&token=<%=actionToken%>';
 	function removeCategory(id) {
 		if (confirm('Delete this category?')) {
 			var recursive = confirm('Also delete its threads and posts?\n(OK = yes, Cancel = keep them)');
@@ -54,8 +54,8 @@
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Admin">
 				<ItemTemplate>
-					<a href="<%# pageDirectory %>forum_threads&category_id=<%# Server.UrlEncode(Request.QueryString["category_id"]) %>&action=move_up&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>" title="Move up"><img src="<%# imageDirectory %>arrow_up.gif" border="0" alt="Move up"></a>
-					<a href="<%# pageDirectory %>forum_threads&category_id=<%# Server.UrlEncode(Request.QueryString["category_id"]) %>&action=move_down&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>" title="Move down"><img src="<%# imageDirectory %>arrow_down.gif" border="0" alt="Move down"></a>
+					<a href="<%# pageDirectory %>forum_threads&category_id=<%# Server.UrlEncode(Request.QueryString["category_id"]) %>&action=move_up&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>&token=<%# actionToken %>" title="Move up"><img src="<%# imageDirectory %>arrow_up.gif" border="0" alt="Move up"></a>
+					<a href="<%# pageDirectory %>forum_threads&category_id=<%# Server.UrlEncode(Request.QueryString["category_id"]) %>&action=move_down&categoryid=<%# DataBinder.Eval(Container.DataItem, "ID") %>&token=<%# actionToken %>" title="Move down"><img src="<%# imageDirectory %>arrow_down.gif" border="0" alt="Move down"></a>
 					<a href="javascript:removeCategory(<%# DataBinder.Eval(Container.DataItem, "ID") %>)" title="Delete"><img src="<%# imageDirectory %>delete_button.gif" border="0" alt="Delete"></a>
 				</ItemTemplate>
 			</asp:TemplateColumn>

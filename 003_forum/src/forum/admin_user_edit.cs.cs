@@ -242,6 +242,7 @@ namespace fentedor.forum.admin
 		#region Event Handlers
 		private void submit_update_account_ServerClick(object sender, System.EventArgs e)
 		{
+			if(!memberIsAdmin()) return;
 			try
 			{
 				this.validation_summary_account.Enabled = true;
@@ -281,6 +282,7 @@ namespace fentedor.forum.admin
 		
 		private void submit_update_password_ServerClick(object sender, System.EventArgs e)
 		{
+			if(!memberIsAdmin()) return;
 			try
 			{
 				this.validation_summary_password.Enabled = true;
@@ -325,6 +327,7 @@ namespace fentedor.forum.admin
 		}
 		private void deleteAvatarButton_ServerClick(object sender, System.EventArgs e)
 		{
+			if(!memberIsAdmin()) return;
 			try
 			{
 				int user_id = int.Parse(Request.QueryString["user_id"]);

@@ -153,12 +153,14 @@ namespace fentedor.forum.admin
 
 		private void action_clear_log_ServerClick(object sender, System.EventArgs e)
 		{
-			clearLog();
+			if(memberIsAdmin())
+				clearLog();
 		
 		}
 		private void action_test_log_ServerClick(object sender, System.EventArgs e)
 		{
-			testLog();
+			if(memberIsAdmin())
+				testLog();
 			
 		}
 	

@@ -467,6 +467,26 @@ private void Page_PreRender(object sender, System.EventArgs e)
 			}
 		}
 
+		/// <summary>
+		/// Whether the action's thread is in this category, or the category it moves or deletes is one of this
+		/// category's sub-categories: the rights were checked on this category.
+		/// </summary>
+		private bool isOnThisPage(int categoryID)
+		{
+			try
+			{
+				if (Request.QueryString["threadid"] != null)
+				{
+					return new DAL.DAO.Forum_ThreadDAO().getForumThread(int.Parse(Request.QueryString["threadid"])).forum_category_id_fk == categoryID;
+				}
+				return new DAL.DAO.Forum_CategoryDAO().getForumCategory(int.Parse(Request.QueryString["categoryid"])).parent_category_id_fk == categoryID;
+			}
+			catch
+			{
+				return false;
+			}
+		}
+
 		protected void removeCategory(int categoryID, bool recursive)
         {
 			try
@@ -676,7 +696,7 @@ private void Page_PreRender(object sender, System.EventArgs e)
 				try
 				{
 					string myAction = Request.QueryString["action"];
-					if (myAction != null)
+					if (myAction != null && Request.QueryString["token"] == actionToken && isOnThisPage(categoryID))
 					{
 						bool recursive = false;
 						switch (myAction)

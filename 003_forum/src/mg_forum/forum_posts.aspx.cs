@@ -68,7 +68,7 @@ namespace fentedor.forum
 				try
 				{
 					string action = this.Request.QueryString["action"];
-					if(action!=null)
+					if(action!=null && this.Request.QueryString["token"] == actionToken)
 					{
 						int postID = int.Parse(this.Request.QueryString["postid"]);
 						switch(action)

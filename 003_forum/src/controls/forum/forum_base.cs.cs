@@ -29,6 +29,39 @@ namespace fentedor.forum
 			controlDirectory = ConfigMgr.GetForumFilesPath();
 
 		}
+
+		/// <summary>
+		///		A random token of the member's session that the links to the pages' actions (delete, move) carry:
+		///		an action runs only for a link of this forum's own pages.
+		/// </summary>
+		protected string actionToken
+		{
+			get
+			{
+				if(Session[ConfigMgr.GetAppPrefix() + "action_token"] == null)
+				{
+					byte[] token = new byte[16];
+					new RNGCryptoServiceProvider().GetBytes(token);
+					Session[ConfigMgr.GetAppPrefix() + "action_token"] = BitConverter.ToString(token).Replace("-", "");
+				}
+				return (string)Session[ConfigMgr.GetAppPrefix() + "action_token"];
+			}
+		}
+
+		/// <summary>
+		///		Whether the member logged in is a forum admin. The buttons of the admin pages ask it themselves:
+		///		their click events come before the pages' own check in PreRender.
+		/// </summary>
+		protected bool memberIsAdmin()
+		{
+			try
+			{
+				return ((Forum_MemberDS.Forum_MemberRow)Session[ConfigMgr.GetAppPrefix() + "member"]).admin;
+			}
+			catch(Exception) {}
+			return false;
+		}
+
 		override protected void OnInit(EventArgs e)
 		{	
 			InitializeComponent();
