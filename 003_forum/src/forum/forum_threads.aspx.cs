@@ -47,6 +47,7 @@ namespace fentedor.forum
 		protected fentedor.forum.DAL.DAO.Forum_CategoryDAO categoryDAO1 = new fentedor.forum.DAL.DAO.Forum_CategoryDAO();
 		protected fentedor.forum.DAL.DAO.Forum_ThreadDAO forum_ThreadDAO1 = new fentedor.forum.DAL.DAO.Forum_ThreadDAO();
 		protected string terms_string = "";
+		protected ArrayList search_values = new ArrayList();
 		protected System.Web.UI.HtmlControls.HtmlInputHidden category_id_input;
 
 
@@ -161,7 +162,7 @@ private void Page_PreRender(object sender, System.EventArgs e)
 
 				if (search != "")
 				{
-					forum_ThreadDAO1.searchForumThreads(search, categoryID, parentCategoryLocked);				
+					forum_ThreadDAO1.searchForumThreads(search, search_values, categoryID, parentCategoryLocked);				
 				}
 				else
 				{
@@ -304,15 +305,21 @@ private void Page_PreRender(object sender, System.EventArgs e)
 				else
 				{
 					StringBuilder sb1 = new StringBuilder();
-					sb1.Append(" post.body like '%" + arr[0] + "%'");
+					sb1.Append(" post.body like ?");
 					StringBuilder sb2 = new StringBuilder();
-					sb2.Append(" OR post.subject like '%" + arr[0] + "%'");
+					sb2.Append(" OR post.subject like ?");
 					for(int i=1; i<arr.Count;i++)
 					{
-						sb1.Append(" OR post.body like '%" + arr[i] + "%'");
-						sb2.Append(" OR post.subject like '%" + arr[i] + "%'");
+						sb1.Append(" OR post.body like ?");
+						sb2.Append(" OR post.subject like ?");
 					}
 					string s = sb1.ToString()+sb2.ToString();
+					//the words are parameters, for the body and then for the subject
+					foreach(string term in arr)
+					{
+						search_values.Add("%" + term + "%");
+					}
+					search_values.AddRange(search_values.ToArray());
 					return s;
 				}
 			}

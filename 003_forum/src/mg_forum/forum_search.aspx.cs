@@ -205,18 +205,23 @@ namespace fentedor.forum
 					return;
 				}
 
+				//each word is a parameter: the body's words, then the same for the subject
+				ArrayList searchValues = new ArrayList();
+				searchValues.Add("%" + searchTerms[0] + "%");
+
 				StringBuilder bodyClause = new StringBuilder();
-				bodyClause.Append(" post.body like '%" + searchTerms[0]+"%'");
+				bodyClause.Append(" post.body like ?");
 
 				StringBuilder subjectClause = new StringBuilder();
-				subjectClause.Append(" post.subject like '%" + searchTerms[0]+"%'");
+				subjectClause.Append(" post.subject like ?");
 
 				if(rdoAnyWords.Checked)
 				{
 					for(int x=1;x<searchTerms.Count;x++)
 					{
-						bodyClause.Append(" OR post.body like '%" + searchTerms[x]+"%'");
-						subjectClause.Append(" OR post.subject like '%" + searchTerms[x]+"%'");
+						bodyClause.Append(" OR post.body like ?");
+						searchValues.Add("%" + searchTerms[x] + "%");
+						subjectClause.Append(" OR post.subject like ?");
 					}
 				}
 
@@ -224,12 +229,14 @@ namespace fentedor.forum
 				{
 					for(int x=1;x<searchTerms.Count;x++)
 					{
-						bodyClause.Append(" AND post.body like '%" + searchTerms[x]+"%'");
-						subjectClause.Append(" AND post.subject like '%" + searchTerms[x]+"%'");
+						bodyClause.Append(" AND post.body like ?");
+						searchValues.Add("%" + searchTerms[x] + "%");
+						subjectClause.Append(" AND post.subject like ?");
 					}
 				}
 
 				string searchClause = "(" + bodyClause.ToString() + ") OR (" + subjectClause.ToString() + ")";
+				searchValues.AddRange(searchValues.ToArray());
 
 
 
@@ -241,7 +248,7 @@ namespace fentedor.forum
 				}
 				catch{}
 
-				forum_PostDAO1.searchForumPosts(searchClause, member_id_searching);
+				forum_PostDAO1.searchForumPosts(searchClause, searchValues, member_id_searching);
 
 				if(this.forum_PostDAO1.Forum_Post.Rows.Count!=0)
 				{

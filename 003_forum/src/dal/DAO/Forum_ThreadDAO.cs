@@ -184,7 +184,7 @@ namespace fentedor.forum.DAL.DAO
 		}
 
 		/// <summary>Search forum threads for a given forum category.</summary>
-		public void searchForumThreads(string search, int category_id, bool locked)
+		public void searchForumThreads(string search, System.Collections.ArrayList values, int category_id, bool locked)
 		{
 			try
 			{
@@ -195,6 +195,10 @@ namespace fentedor.forum.DAL.DAO
 				OleDbCommand myCommand = new OleDbCommand(sb.ToString(),connection);
 				myCommand.Parameters.Add("@category_id", category_id);
 				myCommand.Parameters.Add("@category_id", category_id);
+				foreach(object value in values)
+				{
+					myCommand.Parameters.Add("@search", value);
+				}
 				OleDbDataAdapter myDadapter = new OleDbDataAdapter(myCommand);
 				myDadapter.Fill(this,Forum_Thread.TableName);
 				handleNulls();

@@ -167,7 +167,7 @@ namespace fentedor.forum.DAL.DAO
 			return null;
 		}
 
-		public void searchForumPosts(string search, int memberID)
+		public void searchForumPosts(string search, ArrayList values, int memberID)
 		{
 			try
 			{
@@ -181,6 +181,10 @@ namespace fentedor.forum.DAL.DAO
 
 				Clear();
 				OleDbCommand cmd = new OleDbCommand(query.ToString(), connection);
+				foreach (object value in values)
+				{
+					cmd.Parameters.Add("@search", value);
+				}
 
 				OleDbDataAdapter ad = new OleDbDataAdapter(cmd);
 				ad.Fill(this, this.Forum_Post.TableName);
