@@ -265,6 +265,26 @@ namespace Forum.Tests
 		}
 
 		[Fact]
+		public void NameCompanyWebsiteAndEmailShowAsTheMemberTypedThem()
+		{
+			string email = NewEmail("o'hara"), sender = NewEmail("asker");
+			int id = NewMember(email, "Ann & Co", "<Bo>");
+			NewMember(sender, "Asker");
+			Site.Scalar("update forum_member set company = 'A&B <Ltd>', website_url = 'ann.test/?a=1&b=2' where id = ?", id);
+			int category = Site.Insert("insert into forum_category (title, description, active, parent_category_id_fk) values ('Ann hall', '', 1, 0)");
+			int thread = Site.Insert("insert into forum_thread (forum_category_id_fk, member_id_fk, thread_title, create_date, active, post_count) values (?, ?, 'Ann writes', NOW(), 1, 1)", category, id);
+			Site.Insert("insert into forum_post (forum_thread_id_fk, forum_category_id_fk, member_id_fk, subject, body, post_date, active) values (?, ?, ?, 'Ann writes', 'hello', NOW(), 1)", thread, category, id);
+
+			string html = new Browser().Get("forum_profile&id=" + id);
+			Assert.Contains(">Ann &amp; Co &lt;Bo&gt;<", html);
+			Assert.Contains(">A&amp;B &lt;Ltd&gt;<", html);
+			Assert.Contains("<a href=\"http://ann.test/?a=1&amp;b=2\" target=\"_blank\">ann.test/?a=1&amp;b=2</a>", html);
+			Assert.Contains("<a href=\"mailto:" + email.Replace("'", "&#39;") + "\">" + email.Replace("'", "&#39;") + "</a>", html);
+			Assert.Contains("title=\"View member profile\">Ann &amp; Co &lt;Bo&gt;</a>", new Browser().Get("forum_posts&thread_id=" + thread));
+			Assert.Contains(">Ann &amp; Co &lt;Bo&gt;<", new Browser().LogIn(sender, "secret").Get("forum_send_message&member_id=" + id));
+		}
+
+		[Fact]
 		public void PrivateMessageReachesTheMemberByMail()
 		{
 			string email = NewEmail("sender"), toEmail = NewEmail("receiver");

@@ -23,7 +23,7 @@
 	<ItemStyle CssClass="forumGridItem" />
 	<Columns>
 		<asp:TemplateColumn HeaderText="Team Member">
-			<ItemTemplate><a href="<%# pageDirectory %>forum_profile&id=<%# DataBinder.Eval(Container.DataItem, "ID") %>"><%# DataBinder.Eval(Container.DataItem, "full_name") %></a></ItemTemplate>
+			<ItemTemplate><a href="<%# pageDirectory %>forum_profile&id=<%# DataBinder.Eval(Container.DataItem, "ID") %>"><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "full_name")) %></a></ItemTemplate>
 		</asp:TemplateColumn>
 		<asp:BoundColumn DataField="joined_date" HeaderText="Joined" />
 		<asp:TemplateColumn HeaderText="Group Admin">

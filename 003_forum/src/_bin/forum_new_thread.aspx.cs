@@ -203,7 +203,7 @@ namespace fentedor.forum{
 						postBackCategoryId.Value = category.ID.ToString();
 
 						lblCategoryName.Text = category.title;
-						lblNewAuthor.Text = ((fentedor.forum.DAL.Forum_MemberDS.Forum_MemberRow)Session[ConfigMgr.GetAppPrefix() + "member"]).full_name;
+						lblNewAuthor.Text = Server.HtmlEncode(((fentedor.forum.DAL.Forum_MemberDS.Forum_MemberRow)Session[ConfigMgr.GetAppPrefix() + "member"]).full_name);
 						if(postText != null)
 						{
 							postBackBody.Value = postText;

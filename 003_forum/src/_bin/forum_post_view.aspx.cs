@@ -107,7 +107,7 @@ namespace fentedor.forum{
 					{
 						dgPst.DataSource = forum_PostDAO1;
 						dgPst.DataBind();
-						lblViewName.Text = "View all member posts: " + member.full_name;
+						lblViewName.Text = "View all member posts: " + Server.HtmlEncode(member.full_name);
 						forum_navbar.addCrumb("View Member Posts",ConfigMgr.GetPageDirectory() + "forum_post_view&member_id=" + memberid);
 
 						Navigator navigator = new Navigator();

@@ -41,7 +41,7 @@
 	<PagerStyle Mode="NumericPages" />
 	<Columns>
 		<asp:TemplateColumn HeaderText="Name" SortExpression="full_name">
-			<ItemTemplate><a href="<%# pageDirectory %>admin/admin_user_edit&user_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>" title="Edit member"><%# DataBinder.Eval(Container.DataItem, "full_name") %></a></ItemTemplate>
+			<ItemTemplate><a href="<%# pageDirectory %>admin/admin_user_edit&user_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>" title="Edit member"><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "full_name")) %></a></ItemTemplate>
 		</asp:TemplateColumn>
 		<asp:TemplateColumn HeaderText="Email" SortExpression="email">
 			<ItemTemplate><%# DataBinder.Eval(Container.DataItem, "email_link") %></ItemTemplate>
@@ -69,7 +69,7 @@
 		<asp:DataGrid id="dgUsersActive" runat="server" AutoGenerateColumns="False" Width="100%" CellPadding="2" GridLines="None" ShowHeader="False">
 			<Columns>
 				<asp:TemplateColumn>
-					<ItemTemplate><a href="<%# pageDirectory %>admin/admin_user_edit&user_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>"><%# DataBinder.Eval(Container.DataItem, "full_name") %></a></ItemTemplate>
+					<ItemTemplate><a href="<%# pageDirectory %>admin/admin_user_edit&user_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>"><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "full_name")) %></a></ItemTemplate>
 				</asp:TemplateColumn>
 				<asp:TemplateColumn>
 					<ItemTemplate><%# DataBinder.Eval(Container.DataItem, "email_link") %></ItemTemplate>

@@ -30,7 +30,7 @@ namespace fentedor.bin
 							start += wrap_length;
 							if(name.Length>start)
 							{
-								sn.Append("<br>");
+								sn.Append("\n");
 							}
 							else
 							{
@@ -41,7 +41,7 @@ namespace fentedor.bin
 					}
 				}
 
-				return name;
+				return System.Web.HttpUtility.HtmlEncode(name).Replace("\n", "<br>");
 			}
 			catch(Exception e)
 			{
@@ -72,7 +72,7 @@ namespace fentedor.bin
                             start += wrap_length;
                             if (name.Length > start)
                             {
-                                sn.Append("<br>");
+                                sn.Append("\n");
                             }
                             else
                             {
@@ -86,7 +86,7 @@ namespace fentedor.bin
                 sd.Append("<a href=\"" + ConfigMgr.GetPageDirectory() + "forum_profile&id=");
                 sd.Append(id.ToString());
                 sd.Append("\" class=\"forumAuthorName\" title=\"View member profile\">");
-                sd.Append(name);
+                sd.Append(System.Web.HttpUtility.HtmlEncode(name).Replace("\n", "<br>"));
                 sd.Append("</a>");
                 return sd.ToString();
             }

@@ -96,7 +96,7 @@ namespace fentedor.forum
                         this.logout_table.Visible = true;
                         this.register_table.Visible = false;
                         this.requiredinfo_table.Visible = false;
-                        this.info_logged_in_as_label.Text = forum_member.full_name;
+                        this.info_logged_in_as_label.Text = Server.HtmlEncode(forum_member.full_name);
                     }
                     else 
                     {

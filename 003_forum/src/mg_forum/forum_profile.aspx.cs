@@ -69,9 +69,9 @@ namespace fentedor.forum
 
 				if(row!=null)
 				{
-					this.account_company.Text = row.company;
+					this.account_company.Text = Server.HtmlEncode(row.company);
 					this.account_email.Text = dao.getEmailLink(row);
-					this.account_full_name.Text = row.full_name;
+					this.account_full_name.Text = Server.HtmlEncode(row.full_name);
 					this.account_website_url.Text = dao.getWebsiteLink(row);
 					this.account_avatar_image.Text = dao.getAvatarImage(row);
 					this.account_joined.Text = row.joined_date;

@@ -62,7 +62,7 @@ namespace fentedor.forum
 			Forum_MemberDAO mdao = new Forum_MemberDAO();
 			forumMember = mdao.loadForumMember(member_id);
 
-			lblNewAuthor.Text = forumMember.full_name;
+			lblNewAuthor.Text = Server.HtmlEncode(forumMember.full_name);
 
 			Navigator navigator = new Navigator();
 			navigator._return_url = ConfigMgr.GetPageDirectory() + "forum_send_message" + "&member_id=" + member_id.ToString();

@@ -524,10 +524,10 @@ public class Forum_MemberDAO : Forum_MemberDS {
 			//Build format: <a href="mailto:email">Email us</a>
 			//start email link
 			bldr.Append("<a href=\"mailto:");
-			bldr.Append(row.email);
+			bldr.Append(System.Web.HttpUtility.HtmlAttributeEncode(row.email));
 			bldr.Append("\">");
 			//email address
-			bldr.Append(row.email);
+			bldr.Append(System.Web.HttpUtility.HtmlEncode(row.email));
 			//finish link
 			bldr.Append("</a>");
 
@@ -561,10 +561,10 @@ public class Forum_MemberDAO : Forum_MemberDS {
 				//Build format: <a href="mailto:email">Email us</a>
 				//start email link
 				bldr.Append("<a href=\"mailto:");
-				bldr.Append(row.email);
+				bldr.Append(System.Web.HttpUtility.HtmlAttributeEncode(row.email));
 				bldr.Append("\">");
 				//email address
-				bldr.Append(row.email);
+				bldr.Append(System.Web.HttpUtility.HtmlEncode(row.email));
 				//finish link
 				bldr.Append("</a>");
 
@@ -601,7 +601,7 @@ public class Forum_MemberDAO : Forum_MemberDS {
 					textbldr.Append(text_name.Substring(i,j));
 					i+=wrap_length;
 					if(text_name.Length > i) {
-						textbldr.Append("<br>");
+						textbldr.Append("\n");
 					}
 					else {
 						more_wrap = false;
@@ -616,7 +616,7 @@ public class Forum_MemberDAO : Forum_MemberDS {
 			bldr.Append("<a href=\"" + ConfigMgr.GetPageDirectory() + "forum_profile&id=");
 			bldr.Append(row.ID.ToString());
 			bldr.Append("\" class=\"forumAuthorName\" title=\"View member profile\">");
-			bldr.Append(text_name);
+			bldr.Append(System.Web.HttpUtility.HtmlEncode(text_name).Replace("\n", "<br>"));
 			bldr.Append("</a>");
 			return bldr.ToString();
 		}
@@ -676,12 +676,12 @@ public class Forum_MemberDAO : Forum_MemberDS {
 			//validate
 			if(row.website_url == null || row.website_url == "") {
 				return "";}
-			//build link
+			//build link, to a web address: as registration does, http:// unless the member wrote http:// or https://
 			System.Text.StringBuilder bldr = new System.Text.StringBuilder();
 			bldr.Append("<a href=\"");
-			bldr.Append(row.website_url);
+			bldr.Append(System.Web.HttpUtility.HtmlAttributeEncode(row.website_url.StartsWith("http://") || row.website_url.StartsWith("https://") ? row.website_url : "http://" + row.website_url));
 			bldr.Append("\" target=\"_blank\">");
-			bldr.Append(row.website_url);
+			bldr.Append(System.Web.HttpUtility.HtmlEncode(row.website_url));
 			bldr.Append("</a>");
 			return bldr.ToString();
 		}
@@ -701,9 +701,9 @@ public class Forum_MemberDAO : Forum_MemberDS {
 			//build link
 			System.Text.StringBuilder bldr = new System.Text.StringBuilder();
 			bldr.Append("<a href=\"mailto:");
-			bldr.Append(row.email);
+			bldr.Append(System.Web.HttpUtility.HtmlAttributeEncode(row.email));
 			bldr.Append("\">");
-			bldr.Append(row.email);
+			bldr.Append(System.Web.HttpUtility.HtmlEncode(row.email));
 			bldr.Append("</a>");
 			return bldr.ToString();
 		}

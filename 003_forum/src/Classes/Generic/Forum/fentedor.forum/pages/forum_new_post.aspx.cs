@@ -195,7 +195,7 @@ namespace fentedor.forum
 							" wrote: <br>><br>> " + thisBody;
 					}
 
-					lblNewAuthor.Text = thisMember.full_name;
+					lblNewAuthor.Text = Server.HtmlEncode(thisMember.full_name);
 
 					if(Forum_WatchDAO.isMemberWatchingThread(thisMember.ID, thisPost.forum_thread_id_fk, thisPost.forum_category_id_fk))
 					{
