@@ -230,6 +230,19 @@ namespace Forum.Tests
 		}
 
 		[Fact]
+		public void PendingThreadTitlesShowToTheModeratorAsTyped()
+		{
+			int c = Category("Adm5 quoting", 0, 96, true);
+			int author = Member("Adm5Quoter");
+			int t = Thread(c, author, "Adm5 \"best\" tools & tips", true);
+			int first = Post(t, c, author, "Adm5 \"best\" tools & tips", true);
+			string html = Admin().Get("forum_moderate_posts&category_id=" + c);
+			Assert.Contains("editThreadTitle(" + first + ",\"Adm5 \\&quot;best\\&quot; tools &amp; tips\")", html);
+			Assert.Contains(">Adm5 &quot;best&quot; tools &amp; tips</a>", html);
+			Assert.Contains("<b>Adm5 &quot;best&quot; tools &amp; tips</b>", html);
+		}
+
+		[Fact]
 		public void CategoryPermissionsAddChangeAndRemoveGroupMembers()
 		{
 			int c = Category("Adm5 private", 0, 94, false, true);

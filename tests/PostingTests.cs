@@ -173,7 +173,7 @@ namespace Forum.Tests
 			Assert.Contains("keep.txt", html);
 			Assert.DoesNotContain("drop.txt", html);
 			Assert.Contains("You are watching this thread", html);
-			Assert.Contains("Poster's first", new Browser().Get("forum_threads&category_id=" + hall));
+			Assert.Contains("Poster&#39;s first", new Browser().Get("forum_threads&category_id=" + hall));
 		}
 
 		[Fact]

@@ -35,7 +35,7 @@
 		<asp:TemplateColumn HeaderText="Post">
 			<ItemTemplate>
 				<%# DataBinder.Eval(Container.DataItem, "thread_title") %> in <%# DataBinder.Eval(Container.DataItem, "category_title") %>
-				<div><b><%# DataBinder.Eval(Container.DataItem, "subject") %></b></div>
+				<div><b><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "subject")) %></b></div>
 				<div><%# DataBinder.Eval(Container.DataItem, "body") %></div>
 				<%# DataBinder.Eval(Container.DataItem, "attachment_link") %>
 			</ItemTemplate>

@@ -22,8 +22,8 @@
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Post">
 				<ItemTemplate>
-					<a href="<%# pageDirectory %>forum_posts&thread_id=<%# DataBinder.Eval(Container.DataItem, "forum_thread_id_fk") %>" class="forumThreadTitle"><%# DataBinder.Eval(Container.DataItem, "thread_title") %></a><br>
-					<b><%# highlightSynopsis(DataBinder.Eval(Container.DataItem, "subject")) %></b><br>Posted: <%# DataBinder.Eval(Container.DataItem, "post_date") %><hr>
+					<a href="<%# pageDirectory %>forum_posts&thread_id=<%# DataBinder.Eval(Container.DataItem, "forum_thread_id_fk") %>" class="forumThreadTitle"><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "thread_title")) %></a><br>
+					<b><%# highlightSynopsis(Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "subject"))) %></b><br>Posted: <%# DataBinder.Eval(Container.DataItem, "post_date") %><hr>
 					<%# highlightSynopsis(DataBinder.Eval(Container.DataItem, "body")) %>
 					<%# DataBinder.Eval(Container.DataItem, "attachment_link") %>
 				</ItemTemplate>

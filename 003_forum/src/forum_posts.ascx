@@ -44,7 +44,7 @@
 				<ItemTemplate>
 					<table cellspacing="0" cellpadding="0" width="100%" border="0">
 						<tr>
-							<td><b><%# DataBinder.Eval(Container.DataItem, "subject") %></b><br>Posted: <%# DataBinder.Eval(Container.DataItem, "post_date") %></td>
+							<td><b><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "subject")) %></b><br>Posted: <%# DataBinder.Eval(Container.DataItem, "post_date") %></td>
 							<td align="right"><%# getNewPostLink(Container.DataItem) %></td>
 						</tr>
 					</table>

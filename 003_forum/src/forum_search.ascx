@@ -20,13 +20,13 @@
 	<Columns>
 		<asp:TemplateColumn HeaderText="Post">
 			<ItemTemplate>
-				<a href="<%# pageDirectory %>forum_post_view&post_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>&search=<%# Server.UrlEncode(terms_string) %>" class="forumThreadTitle"><%# boldMatchWords(DataBinder.Eval(Container.DataItem, "subject")) %></a><br>
+				<a href="<%# pageDirectory %>forum_post_view&post_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>&search=<%# Server.UrlEncode(terms_string) %>" class="forumThreadTitle"><%# boldMatchWords(Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "subject"))) %></a><br>
 				<%# boldMatchWords(DataBinder.Eval(Container.DataItem, "body")) %>
 			</ItemTemplate>
 		</asp:TemplateColumn>
 		<asp:TemplateColumn HeaderText="Thread">
 			<ItemTemplate>
-				<a href="<%# pageDirectory %>forum_posts&thread_id=<%# DataBinder.Eval(Container.DataItem, "forum_thread_id_fk") %>"><%# DataBinder.Eval(Container.DataItem, "thread_title") %></a><br>
+				<a href="<%# pageDirectory %>forum_posts&thread_id=<%# DataBinder.Eval(Container.DataItem, "forum_thread_id_fk") %>"><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "thread_title")) %></a><br>
 				in <a href="<%# pageDirectory %>forum_threads&category_id=<%# DataBinder.Eval(Container.DataItem, "forum_category_id_fk") %>"><%# DataBinder.Eval(Container.DataItem, "category_title") %></a>
 			</ItemTemplate>
 		</asp:TemplateColumn>

@@ -77,7 +77,7 @@
 				<ItemTemplate><%# DataBinder.Eval(Container.DataItem, "image_icon") %></ItemTemplate>
 			</asp:TemplateColumn>
 			<asp:TemplateColumn HeaderText="Thread" SortExpression="thread_title">
-				<ItemTemplate><a href="<%# pageDirectory %>forum_posts&thread_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>" class="forumThreadTitle"><%# DataBinder.Eval(Container.DataItem, "thread_title") %></a></ItemTemplate>
+				<ItemTemplate><a href="<%# pageDirectory %>forum_posts&thread_id=<%# DataBinder.Eval(Container.DataItem, "ID") %>" class="forumThreadTitle"><%# Server.HtmlEncode((string)DataBinder.Eval(Container.DataItem, "thread_title")) %></a></ItemTemplate>
 			</asp:TemplateColumn>
 			<asp:BoundColumn DataField="post_count" HeaderText="Posts" SortExpression="post_count" />
 			<asp:TemplateColumn HeaderText="Last Post" SortExpression="last_forum_post_date">

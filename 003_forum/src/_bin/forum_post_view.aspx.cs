@@ -80,7 +80,7 @@ namespace fentedor.forum{
 						
 						dgPst.DataSource = forum_PostDAO1;
 						dgPst.DataBind();
-						lblViewName.Text = post.subject;
+						lblViewName.Text = Server.HtmlEncode(post.subject);
 						forum_navbar.addCrumb(post.subject,ConfigMgr.GetPageDirectory() + "forum_post_view&post_id=" + postid);
 
 						Navigator navigator = new Navigator();

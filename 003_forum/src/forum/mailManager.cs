@@ -235,7 +235,7 @@ namespace fentedor.bin
                 }
                 if (this.post != null)
                 {
-                    mailBody = mailBody.Replace("[REPLACE_POST_SUBJECT]", post.subject);
+                    mailBody = mailBody.Replace("[REPLACE_POST_SUBJECT]", HttpUtility.HtmlEncode(post.subject));
                     mailBody = mailBody.Replace("[REPLACE_POST_DATE]", post.post_date.ToString());
                     mailBody = mailBody.Replace("[REPLACE_POST_BODY]", post.body);
                     mailBody = mailBody.Replace("[REPLACE_THREAD_ID]", post.forum_thread_id_fk.ToString());

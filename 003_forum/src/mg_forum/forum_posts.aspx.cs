@@ -112,7 +112,7 @@ namespace fentedor.forum
 			try
 			{
 				forum_PostDAO1.loadForumPosts(this.thread.ID);
-				this.lblThreadName.Text = this.thread.thread_title;
+				this.lblThreadName.Text = Server.HtmlEncode(this.thread.thread_title);
 
 				DataView dv = new DataView(forum_PostDAO1.Forum_Post);
 				dv.Sort = sort;

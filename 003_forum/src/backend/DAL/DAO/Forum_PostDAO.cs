@@ -515,9 +515,9 @@ namespace fentedor.forum.DAL.DAO
 						"icon_thread.gif' alt='New Thread'>";
 					row.thread_title = 
 						"<a href='javascript: editThreadTitle(" + 
-						row.ID + ",\"" + row.thread_title + "\")' " + 
+						row.ID + ",\"" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(row.thread_title).Replace("%", "%25")) + "\")' " + 
 						"class='forumThreadTitle'  title='Edit this thread'>" + 
-						row.thread_title + "</a>" + 
+						HttpUtility.HtmlEncode(row.thread_title) + "</a>" + 
 						"&nbsp;&nbsp;(click to edit)";
 				}
 				else
@@ -527,7 +527,7 @@ namespace fentedor.forum.DAL.DAO
 						"icon_post.gif' alt='New Post'>";
 
 					row.thread_title = "<span class='forumThreadTitle'>" + 
-						row.thread_title + "</span>";
+						HttpUtility.HtmlEncode(row.thread_title) + "</span>";
 				}
 
 				row.category_title = "<a href='" + 

@@ -164,16 +164,16 @@ namespace fentedor.forum
 					lblAuthorJoined.Text = thisPost.author_joined_date;
 					lblAuthorPostCount.Text = thisPost.author_post_count.ToString();
 					lblPostDate.Text = thisPost.post_date.ToString();
-					lblSubject.Text = thisPost.subject;
+					lblSubject.Text = Server.HtmlEncode(thisPost.subject);
 					lblBody.Text = thisPost.body;
 					lblAuthorAvatarImage.Text = thisPost.author_avatar_image;
 					if(thisPost.subject.IndexOf("RE:") == 0)
 					{
-						this.lblNewSubject.Text = thisPost.subject;
+						this.lblNewSubject.Text = Server.HtmlEncode(thisPost.subject);
 					}
 					else
 					{
-						this.lblNewSubject.Text = "RE: " + thisPost.subject;
+						this.lblNewSubject.Text = "RE: " + Server.HtmlEncode(thisPost.subject);
 					}
 					this.postBackThreadId.Value = thisPost.forum_thread_id_fk.ToString();
 					this.postBackCategoryId.Value = thisPost.forum_category_id_fk.ToString();
@@ -234,12 +234,14 @@ namespace fentedor.forum
 				Forum_MemberDAO forum_memberDAO = new Forum_MemberDAO();
 				thisMember = forum_memberDAO.loadForumMember(thisMember.ID);
 				bool isAdmin = thisMember.admin;
-				int categoryID = int.Parse(this.postBackCategoryId.Value);
+				//the reply goes to the thread and category of the post it answers, with its subject
+				Forum_PostDS.Forum_PostRow replyTo = new Forum_PostDAO().getForumPost(int.Parse(Request.QueryString["post_id"]));
+				int categoryID = replyTo.forum_category_id_fk;
 				if(! isAdmin)
 				{
 					isAdmin = Forum_GroupDAO.isGroupAdmin(categoryID, thisMember.ID);
 				}				
-				int threadID = int.Parse(this.postBackThreadId.Value);
+				int threadID = replyTo.forum_thread_id_fk;
 				Forum_ThreadDAO forum_threadDAO = new Forum_ThreadDAO();
 				Forum_ThreadDS.Forum_ThreadRow thisThread = forum_threadDAO.getForumThread(threadID);
 				if(thisThread.locked && (! isAdmin))
@@ -273,7 +275,7 @@ namespace fentedor.forum
 				thisPost.forum_thread_id_fk = thisThread.ID;                
 				thisPost.forum_category_id_fk = thisCategory.ID;                
 				thisPost.post_date = DateTime.Now;
-				thisPost.subject = this.postBackSubject.Value;
+				thisPost.subject = replyTo.subject.IndexOf("RE:") == 0 ? replyTo.subject : "RE: " + replyTo.subject;
 				thisPost.member_id_fk = thisMember.ID;
 				forum_PostDAO.Forum_Post.Rows.Add(thisPost);
 				forum_PostDAO.update();
