@@ -211,6 +211,11 @@ namespace Forum.Tests
 			Assert.Equal("2 " + reply, Value("select concat(post_count, ' ', last_forum_post_id_fk) from forum_thread where ID = ?", live));
 			Assert.Equal("1 2", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
 			Assert.Equal("1", Value("select post_count from forum_member where ID = ?", author));
+			// the same approval sent again (the page refreshed) counts nothing twice
+			moderator.Post(Site.Fields("action", "approve", "postid", reply.ToString(), "note", ""));
+			Assert.Equal("2 " + reply, Value("select concat(post_count, ' ', last_forum_post_id_fk) from forum_thread where ID = ?", live));
+			Assert.Equal("1 2", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
+			Assert.Equal("1", Value("select post_count from forum_member where ID = ?", author));
 
 			moderator.Post(Site.Fields("action", "edit_thread_title", "postid", first.ToString(), "note", "Adm5 renamed thread"));
 			moderator.Post(Site.Fields("action", "approve", "postid", first.ToString(), "note", ""));

@@ -63,6 +63,9 @@ namespace fentedor.forum {
 					int sPostID = int.Parse(postid.Value.ToString());
 					string sNote = "";
 					
+					//the rights go by the category of the post acted on, not the one in the query string
+					int sCategoryID = new Forum_PostDAO().getForumPost(sPostID).forum_category_id_fk;
+					if(Forum_MemberDAO.isForumAdmin(member_id) || Forum_GroupDAO.isGroupAdmin(sCategoryID, member_id) || Forum_GroupDAO.isGroupModerator(sCategoryID, member_id))
 					switch(sAction)
 					{
 						case "approve":
@@ -211,6 +214,11 @@ namespace fentedor.forum {
 			{
 				Forum_PostDAO pd = new Forum_PostDAO();
 				Forum_PostDS.Forum_PostRow p = pd.getForumPost(postID);
+				//a post approved already (the page sent again) is not counted nor mailed twice
+				if(!p.pending)
+				{
+					return;
+				}
 				
 				Forum_ThreadDAO td = new Forum_ThreadDAO();
 				Forum_ThreadDS.Forum_ThreadRow t = (Forum_ThreadDS.Forum_ThreadRow) td.getForumThread(p.forum_thread_id_fk);
