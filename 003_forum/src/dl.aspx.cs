@@ -16,7 +16,8 @@ namespace fentedor.forum
 			try
 			{ 
 				string fileToDL = Request.QueryString["dlFileName"];
-				fileToDL = HttpUtility.UrlDecode(fileToDL);
+				//only a file of the attachment folder itself: the name without any folder in it
+				fileToDL = System.IO.Path.GetFileName(HttpUtility.UrlDecode(fileToDL));
 
 				HttpContext.Current.Response.Clear();
 				HttpContext.Current.Response.ClearHeaders();

@@ -41,7 +41,7 @@ namespace fentedor.forum
 				member = (Forum_MemberDS.Forum_MemberRow)Session[ConfigMgr.GetAppPrefix() + "member"];
 				is_admin = member.admin;
 
-				if(Request.QueryString["user_id"]!=null)
+				if(Request.QueryString["user_id"]!=null && is_admin)
 				{
 					Session[ConfigMgr.GetAppPrefix() + "avatar_user_id"]=Request.QueryString["user_id"];
 				}
@@ -134,6 +134,14 @@ namespace fentedor.forum
 				}
 			}
 
+			//the gallery shows the member's avatar folder and the folders inside it, nothing else
+			string avatar_folder = is_admin ? "images/avatars_admin" : "images/avatars";
+			if(RootImagesFolder.Value!=avatar_folder || !Path.GetFullPath(ConfigMgr.GetApplicationPath() + CurrentImagesFolder.Value + "/").StartsWith(Path.GetFullPath(ConfigMgr.GetApplicationPath() + avatar_folder + "/")))
+			{
+				RootImagesFolder.Value=avatar_folder;
+				CurrentImagesFolder.Value=avatar_folder;
+			}
+
 			
 
 
@@ -189,7 +197,7 @@ namespace fentedor.forum
 					ImageHolder.CssClass = "imageholder";
 					ImageHolder.Attributes["unselectable"]	= "on";
 					ImageHolder.Attributes["onclick"] = "divClick(this,'');";
-					ImageHolder.Attributes["ondblclick"] = "gotoFolder('" + RootImagesFolder.Value.Replace("\\","\\\\") + "','" + currentfolder.Replace("\\","\\\\") + "');";
+					ImageHolder.Attributes["ondblclick"] = "gotoFolder('" + System.Web.HttpUtility.JavaScriptStringEncode(RootImagesFolder.Value) + "','" + System.Web.HttpUtility.JavaScriptStringEncode(currentfolder) + "');";
 					ImageHolder.Controls.Add(img);
 
 					Panel ImageSpacer = new Panel();
@@ -223,7 +231,7 @@ namespace fentedor.forum
 						ImageHolder.CssClass = "imageholder";
 						ImageHolder.Attributes["unselectable"]	= "on";
 						ImageHolder.Attributes["onclick"] = "divClick(this,'');";
-						ImageHolder.Attributes["ondblclick"] = "gotoFolder('" + RootImagesFolder.Value.Replace("\\","\\\\") +  "','" + directoryName.Replace(webdir,"").Replace("\\","\\\\") + "');";
+						ImageHolder.Attributes["ondblclick"] = "gotoFolder('" + System.Web.HttpUtility.JavaScriptStringEncode(RootImagesFolder.Value) +  "','" + System.Web.HttpUtility.JavaScriptStringEncode(directoryName.Replace(webdir,"")) + "');";
 						ImageHolder.Controls.Add(img);
 
 						Panel ImageSpacer = new Panel();

@@ -26,7 +26,8 @@ namespace fentedor.forum
 			//Check for a control parameter, if no param then load our default.
 			string control_src = Request.QueryString["mg_forum_control"];
 
-			if (control_src == null) 
+			//only a page of the forum's own folder or of its admin folder, and not this control itself
+			if (control_src == null || !System.Text.RegularExpressions.Regex.IsMatch(control_src, "^(admin/)?\\w+$") || control_src == "garvatro") 
 			{
 				//Default Page
 				control_src = "forum";
