@@ -73,6 +73,13 @@ namespace Forum.Tests
 			visitor.Post(Site.Fields("register_email", NewEmail("noname"), "register_name_first", ""), "submit_register");
 			Assert.Contains("Please enter your name.", visitor.Html);
 			Assert.DoesNotContain("Thank you for registering", visitor.Html);
+
+			// a name longer than the database holds is not saved, and the page says so
+			string longName = NewEmail("longname");
+			visitor.Post(Site.Fields("register_email", longName, "register_name_first", new string('n', 101)), "submit_register");
+			Assert.Contains("The registration could not be saved.", visitor.Html);
+			Assert.DoesNotContain("Thank you for registering", visitor.Html);
+			Assert.Equal(0L, Site.Scalar("select count(*) from forum_member where email = ?", longName));
 		}
 
 		[Fact]

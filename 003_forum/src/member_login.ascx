@@ -5,6 +5,7 @@
 <asp:Label id="info_please_log_in_admin" runat="server" Visible="False" CssClass="forumError">Please log in as an administrator to continue.</asp:Label>
 <asp:Label id="lblRegistrationCompleted" runat="server" Visible="False" CssClass="forumError">Thank you for registering. Your password has been sent to your email address.</asp:Label>
 <asp:Label id="validator_register_failed_label" runat="server" Visible="False" CssClass="forumError">That email address is already registered.</asp:Label>
+<asp:Label id="validator_register_error_label" runat="server" Visible="False" CssClass="forumError">The registration could not be saved. Please try again.</asp:Label>
 <table id="full_login_table" cellspacing="0" cellpadding="4" width="100%" border="0" runat="server">
 	<tr>
 		<td valign="top">

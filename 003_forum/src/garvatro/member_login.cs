@@ -35,6 +35,7 @@ namespace fentedor.forum
 		protected System.Web.UI.HtmlControls.HtmlInputText login_email;
 		protected System.Web.UI.WebControls.Label validator_login_failed_label;
 		protected System.Web.UI.WebControls.Label validator_register_failed_label;
+		protected System.Web.UI.WebControls.Label validator_register_error_label;
 		protected System.Web.UI.HtmlControls.HtmlInputButton submit_register;
 		protected System.Web.UI.HtmlControls.HtmlInputButton submit_logout;
 		protected System.Web.UI.WebControls.Label info_logged_in_as_label;
@@ -159,6 +160,10 @@ namespace fentedor.forum
 						{
 							this.lblRegistrationCompleted.Visible = true;
 						}
+						else
+						{
+							this.validator_register_error_label.Visible = true;
+						}
 					}
 					else 
 					{
@@ -267,6 +272,12 @@ namespace fentedor.forum
                 
 				dataAccess.Forum_Member.Rows.Add(forum_member);
 				dataAccess.update(); 
+
+				//update() logs a failure to save and goes on: the member is then still to be added
+				if (forum_member.RowState == System.Data.DataRowState.Added)
+				{
+					return false;
+				}
 
 				this.Session[ConfigMgr.GetAppPrefix() + "member"] = forum_member;
 
