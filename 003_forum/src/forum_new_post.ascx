@@ -14,9 +14,6 @@
 <forum:navbar id="forum_navbar" runat="server" />
 <input id="action" type="hidden" runat="server">
 <input id="fileName" type="hidden" runat="server">
-<input id="postBackThreadId" type="hidden" runat="server">
-<input id="postBackCategoryId" type="hidden" runat="server">
-<input id="postBackSubject" type="hidden" runat="server">
 <asp:PlaceHolder id="plcNewPostTable" runat="server" Visible="False">
 	<table class="forumGrid" cellspacing="0" cellpadding="4" width="100%" border="0">
 		<tr><td class="forumGridHeader" colspan="2">In reply to</td></tr>

@@ -25,9 +25,6 @@ namespace fentedor.forum
 		protected System.Web.UI.WebControls.Label lblAuthorAvatarImage; 
 		protected System.Web.UI.WebControls.Label lblNewAuthor; 
 		protected System.Web.UI.WebControls.Label lblNewSubject; 			
-		protected System.Web.UI.HtmlControls.HtmlInputHidden postBackThreadId;
-		protected System.Web.UI.HtmlControls.HtmlInputHidden postBackCategoryId;
-		protected System.Web.UI.HtmlControls.HtmlInputHidden postBackSubject;
 		protected System.Web.UI.WebControls.CheckBox CheckBox1;
 		protected System.Web.UI.WebControls.CheckBox chkAddWatch;
 		protected System.Web.UI.WebControls.PlaceHolder plcNewPostTable;
@@ -175,9 +172,6 @@ namespace fentedor.forum
 					{
 						this.lblNewSubject.Text = "RE: " + Server.HtmlEncode(thisPost.subject);
 					}
-					this.postBackThreadId.Value = thisPost.forum_thread_id_fk.ToString();
-					this.postBackCategoryId.Value = thisPost.forum_category_id_fk.ToString();
-					this.postBackSubject.Value = this.lblNewSubject.Text;
 
 					if(postText != null)
 					{
