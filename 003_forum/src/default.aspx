@@ -1,5 +1,5 @@
 <%@ Page Language="C#" AutoEventWireup="false" ValidateRequest="false" Inherits="fentedor.forum.forum_page" %>
-<%@ Register TagPrefix="forum" TagName="garvatro" Src="garvatro.ascx" %>
+<%@ Register TagPrefix="forum" TagName="forum_loader" Src="forum_loader.ascx" %>
 <!DOCTYPE HTML PUBLIC "-//W3C//DTD HTML 4.0 Transitional//EN">
 <html>
 	<head>
@@ -7,7 +7,7 @@
 	</head>
 	<body>
 		<form id="forumForm" method="post" enctype="multipart/form-data" runat="server">
-			<forum:garvatro id="garvatro" runat="server" />
+			<forum:forum_loader id="forum_loader" runat="server" />
 		</form>
 	</body>
 </html>

@@ -15,10 +15,10 @@ namespace fentedor.forum
 	using fentedor.bin;
 
 	/// <summary>
-	///		Summary description for garvatro.
+	///		Summary description for forum_loader.
 	///		The entry point of our interface.
 	/// </summary>
-	public class garvatro : System.Web.UI.UserControl
+	public class forum_loader : System.Web.UI.UserControl
 	{
 
 		private void Page_Load(object sender, System.EventArgs e)
@@ -27,7 +27,7 @@ namespace fentedor.forum
 			string control_src = Request.QueryString["mg_forum_control"];
 
 			//only a page of the forum's own folder or of its admin folder, and not this control itself
-			if (control_src == null || !System.Text.RegularExpressions.Regex.IsMatch(control_src, "^(admin/)?\\w+$") || control_src == "garvatro") 
+			if (control_src == null || !System.Text.RegularExpressions.Regex.IsMatch(control_src, "^(admin/)?\\w+$") || control_src == "forum_loader") 
 			{
 				//Default Page
 				control_src = "forum";

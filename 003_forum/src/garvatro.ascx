@@ -1,1 +1,0 @@
-<%@ Control Language="c#" AutoEventWireup="false" Inherits="fentedor.forum.garvatro" %>
