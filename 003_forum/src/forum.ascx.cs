@@ -33,8 +33,8 @@ namespace fentedor.forum
 			try
 			{
 				int category_id = 0;
-				if((string) Request.QueryString["category_id"] != null){
-					category_id = int.Parse((string) Request.QueryString["category_id"]);
+				if(Request.QueryString["category_id"] != null){
+					category_id = int.Parse(Request.QueryString["category_id"]);
 				}
 
 				categoryDAO1 = new Forum_CategoryDAO();

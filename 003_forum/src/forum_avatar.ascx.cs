@@ -337,8 +337,7 @@ namespace fentedor.forum
 				if(CurrentImagesFolder.Value != "") 
 				{
 					path = webdir + CurrentImagesFolder.Value;
-					string[] filePaths = Directory.GetFiles(path, "*");
-					return filePaths;
+					return Directory.GetFiles(path, "*");
 				} 
 				else 
 				{
@@ -362,8 +361,7 @@ namespace fentedor.forum
 				if(CurrentImagesFolder.Value != "") 
 				{
 					path = webdir + CurrentImagesFolder.Value;
-					string[] directoryPaths = Directory.GetDirectories(path, "*");
-					return directoryPaths;
+					return Directory.GetDirectories(path, "*");
 				} 
 				else 
 				{

@@ -120,12 +120,12 @@ namespace fentedor.forum
 				catIds.Add(category.ID);
 
                
-				int child_id=category.parent_category_id_fk;
+				int parent_id=category.parent_category_id_fk;
 				
-				while(child_id!=0)
+				while(parent_id!=0)
 				{
-					category=d.getForumCategory(child_id);
-					child_id=category.parent_category_id_fk;
+					category=d.getForumCategory(parent_id);
+					parent_id=category.parent_category_id_fk;
 					catNames.Add(category.ID,category.title);
 					catIds.Add(category.ID);
 				}

@@ -194,7 +194,7 @@ namespace fentedor.forum {
 				Forum_PostDAO pd = new Forum_PostDAO();
 				Forum_PostDS.Forum_PostRow p = pd.getForumPost(postID);
 				Forum_ThreadDAO td = new Forum_ThreadDAO();
-				Forum_ThreadDS.Forum_ThreadRow t = (Forum_ThreadDS.Forum_ThreadRow) td.getForumThread(p.forum_thread_id_fk);
+				Forum_ThreadDS.Forum_ThreadRow t = td.getForumThread(p.forum_thread_id_fk);
 				if(note != "")
 				{
 					t.thread_title = note;
@@ -221,7 +221,7 @@ namespace fentedor.forum {
 				}
 				
 				Forum_ThreadDAO td = new Forum_ThreadDAO();
-				Forum_ThreadDS.Forum_ThreadRow t = (Forum_ThreadDS.Forum_ThreadRow) td.getForumThread(p.forum_thread_id_fk);
+				Forum_ThreadDS.Forum_ThreadRow t = td.getForumThread(p.forum_thread_id_fk);
 
 				Forum_CategoryDAO cd = new Forum_CategoryDAO();
 				Forum_CategoryDS.Forum_CategoryRow c = cd.getForumCategory(p.forum_category_id_fk);

@@ -569,12 +569,12 @@ namespace fentedor.forum.DAL.DAO
 
 			try
 			{
-				StringBuilder size = new StringBuilder();
-				size.Append(row.post_date);
-				size.Append("<br>by ");
-				size.Append(mDAO.full_name_link(mRow, 20));
+				StringBuilder sb = new StringBuilder();
+				sb.Append(row.post_date);
+				sb.Append("<br>by ");
+				sb.Append(mDAO.full_name_link(mRow, 20));
 
-				row.posted_string = size.ToString();
+				row.posted_string = sb.ToString();
 			}
 			catch
 			{
