@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Forum.Tests
 {
-	// Administration and moderation (issue 5): category order and removal, new category, edit thread, moderation,
+	// Administration and moderation: category order and removal, new category, edit thread, moderation,
 	// category permissions, members, edit member, web log, avatars.
 	[Collection("site")]
 	public class AdminTests
@@ -22,7 +22,7 @@ namespace Forum.Tests
 
 		private static string Email(string name)
 		{
-			return name.ToLower() + "@admin5.test";
+			return name.ToLower() + "@admin.test";
 		}
 
 		private static int Member(string name, string company = "", bool team = false)
@@ -73,8 +73,8 @@ namespace Forum.Tests
 		[Fact]
 		public void CategoriesMoveAndAreDeletedFromTheHomePageByAdminsOnly()
 		{
-			int p = Category("Adm5 order parent", 0, 90);
-			int a = Category("Adm5 A", p, 0), b = Category("Adm5 B", p, 1), c = Category("Adm5 C", p, 2);
+			int p = Category("Adm order parent", 0, 90);
+			int a = Category("Adm A", p, 0), b = Category("Adm B", p, 1), c = Category("Adm C", p, 2);
 			Func<string> order = () => Value("select group_concat(ID order by display_order) from forum_category where parent_category_id_fk = ?", p);
 			Browser admin = Admin();
 			Assert.Contains("forum&action=move_up&categoryid=" + p + "&token=", admin.Get("forum"));
@@ -99,8 +99,8 @@ namespace Forum.Tests
 			Assert.Equal(c + "," + a + "," + b, order());
 
 			// recursive=true takes the category's threads and posts with it, false leaves them
-			int m = Member("Adm5Poster");
-			int tb = Thread(b, m, "Adm5 thread in B", false, 1), tc = Thread(c, m, "Adm5 thread in C", false, 1);
+			int m = Member("AdmPoster");
+			int tb = Thread(b, m, "Adm thread in B", false, 1), tc = Thread(c, m, "Adm thread in C", false, 1);
 			Post(tb, b, m, "in B", false);
 			Post(tc, c, m, "in C", false);
 			admin.Get("forum&action=delete&categoryid=" + b + "&recursive=true" + token);
@@ -118,9 +118,9 @@ namespace Forum.Tests
 		[Fact]
 		public void CategoryPageMovesAndDeletesThreadsWithTheirCounts()
 		{
-			int from = Category("Adm5 from"), to = Category("Adm5 to");
-			int m = Member("Adm5Mover");
-			int t = Thread(from, m, "Adm5 moving thread", false, 2), gone = Thread(from, m, "Adm5 deleted thread", false, 1);
+			int from = Category("Adm from"), to = Category("Adm to");
+			int m = Member("AdmMover");
+			int t = Thread(from, m, "Adm moving thread", false, 2), gone = Thread(from, m, "Adm deleted thread", false, 1);
 			Post(t, from, m, "one", false);
 			Post(t, from, m, "two", false);
 			Post(gone, from, m, "three", false);
@@ -141,72 +141,72 @@ namespace Forum.Tests
 		[Fact]
 		public void NewCategoryComesNextInOrderAndInheritsTheParentsGroup()
 		{
-			int p = Category("Adm5 new parent", 0, 91, true, true);
-			Category("Adm5 older child", p, 0);
-			int ga = Member("Adm5GroupAdmin"), gm = Member("Adm5GroupMod"), gu = Member("Adm5GroupUser");
+			int p = Category("Adm new parent", 0, 91, true, true);
+			Category("Adm older child", p, 0);
+			int ga = Member("AdmGroupAdmin"), gm = Member("AdmGroupMod"), gu = Member("AdmGroupUser");
 			Group(p, ga, true, false);
 			Group(p, gm, false, true);
 			Group(p, gu, false, false);
 			Browser admin = Admin();
 			admin.Get("forum_new_category&category_id=" + p);
-			admin.Post(Site.Fields("txtSubject", "Adm5 new child", "postBackBody", "A child <b>category</b>", "ModeratedCheckBox", "on",
+			admin.Post(Site.Fields("txtSubject", "Adm new child", "postBackBody", "A child <b>category</b>", "ModeratedCheckBox", "on",
 				"PrivateCheckBox", "on", "InheritCheckBox", "on"));
-			string id = Value("select ID from forum_category where title = 'Adm5 new child'");
+			string id = Value("select ID from forum_category where title = 'Adm new child'");
 			Assert.EndsWith("forum_threads&category_id=" + id, admin.Url);
 			Assert.Equal(p + " 1 1 1 0 A child <b>category</b>", Value("select concat(parent_category_id_fk, ' ', display_order, ' ', is_moderated, ' ', is_private, ' ', locked, ' ', description) from forum_category where ID = ?", id));
 			Assert.Equal(ga + ":1:0," + gm + ":0:1," + gu + ":0:0", Value("select group_concat(concat(MemberId, ':', IsAdmin, ':', IsModerator) order by MemberId) from forum_group where CategoryId = ?", id));
 
 			// without inherit, or under a parent that is neither moderated nor private, only what applies is copied
-			int q = Category("Adm5 open parent", 0, 92);
+			int q = Category("Adm open parent", 0, 92);
 			Group(q, ga, true, false);
 			Group(q, gm, false, true);
 			admin.Get("forum_new_category&category_id=" + q);
-			admin.Post(Site.Fields("txtSubject", "Adm5 open child", "ModeratedCheckBox", "on", "InheritCheckBox", "on"));
-			Assert.Equal(ga.ToString(), Value("select group_concat(MemberId) from forum_group where CategoryId = (select ID from forum_category where title = 'Adm5 open child')"));
+			admin.Post(Site.Fields("txtSubject", "Adm open child", "ModeratedCheckBox", "on", "InheritCheckBox", "on"));
+			Assert.Equal(ga.ToString(), Value("select group_concat(MemberId) from forum_group where CategoryId = (select ID from forum_category where title = 'Adm open child')"));
 			admin.Get("forum_new_category&category_id=" + p);
-			admin.Post(Site.Fields("txtSubject", "Adm5 lone child"));
-			Assert.Equal("0", Value("select count(*) from forum_group where CategoryId = (select ID from forum_category where title = 'Adm5 lone child')"));
+			admin.Post(Site.Fields("txtSubject", "Adm lone child"));
+			Assert.Equal("0", Value("select count(*) from forum_group where CategoryId = (select ID from forum_category where title = 'Adm lone child')"));
 		}
 
 		[Fact]
 		public void EditThreadChangesTheTitleAndGoesBackToTheCategory()
 		{
-			int c = Category("Adm5 edit thread category");
-			int t = Thread(c, Member("Adm5Titler"), "Adm5 old title", false);
+			int c = Category("Adm edit thread category");
+			int t = Thread(c, Member("AdmTitler"), "Adm old title", false);
 			Browser admin = Admin();
 			admin.Get("forum_threads&category_id=" + c);
-			Assert.Contains("Adm5 old title", admin.Get("forum_edit_thread&thread_id=" + t));
-			admin.Post(Site.Fields("txtSubject", " Adm5 new title "));
+			Assert.Contains("Adm old title", admin.Get("forum_edit_thread&thread_id=" + t));
+			admin.Post(Site.Fields("txtSubject", " Adm new title "));
 			Assert.EndsWith("forum_threads&category_id=" + c, admin.Url);
-			Assert.Equal("Adm5 new title", Value("select thread_title from forum_thread where ID = ?", t));
+			Assert.Equal("Adm new title", Value("select thread_title from forum_thread where ID = ?", t));
 		}
 
 		[Fact]
 		public void ModeratorsApproveAndRejectPendingPostsWithCountsAndMail()
 		{
-			int c = Category("Adm5 moderated", 0, 93, true);
-			int author = Member("Adm5Author"), mod = Member("Adm5Moderator");
+			int c = Category("Adm moderated", 0, 93, true);
+			int author = Member("AdmAuthor"), mod = Member("AdmModerator");
 			Group(c, mod, false, true);
-			int live = Thread(c, author, "Adm5 live thread", false, 1);
-			Post(live, c, author, "Adm5 live thread", false);
-			int reply = Post(live, c, author, "Adm5 pending reply", true);
-			int fresh = Thread(c, author, "Adm5 pending thread", true);
-			int first = Post(fresh, c, author, "Adm5 pending thread", true);
-			int badReply = Post(live, c, author, "Adm5 bad reply", true);
-			int badThread = Thread(c, author, "Adm5 bad thread", true);
-			int badFirst = Post(badThread, c, author, "Adm5 bad thread", true);
+			int live = Thread(c, author, "Adm live thread", false, 1);
+			Post(live, c, author, "Adm live thread", false);
+			int reply = Post(live, c, author, "Adm pending reply", true);
+			int fresh = Thread(c, author, "Adm pending thread", true);
+			int first = Post(fresh, c, author, "Adm pending thread", true);
+			int badReply = Post(live, c, author, "Adm bad reply", true);
+			int badThread = Thread(c, author, "Adm bad thread", true);
+			int badFirst = Post(badThread, c, author, "Adm bad thread", true);
 			Site.Scalar("update forum_category set thread_count = 1, post_count = 1 where ID = ?", c);
 
-			Browser moderator = As("Adm5Moderator");
+			Browser moderator = As("AdmModerator");
 			string html = moderator.Get("forum_moderate_posts&category_id=" + c);
 			Assert.Contains("Posts are waiting for approval", html);
 			Assert.Contains("javascript:approvePost(" + reply + ")", html);
 			Assert.Contains("javascript:removePost(" + badFirst + ")", html);
-			Assert.Contains("editThreadTitle(" + first + ",\"Adm5 pending thread\")", html);
+			Assert.Contains("editThreadTitle(" + first + ",\"Adm pending thread\")", html);
 			Assert.Contains("function removePost(", html);
 
 			moderator.Post(Site.Fields("action", "approve", "postid", reply.ToString(), "note", ""));
-			Assert.Contains("Your Post Has Been Approved", site.Mail.WaitFor(Email("Adm5Author")));
+			Assert.Contains("Your Post Has Been Approved", site.Mail.WaitFor(Email("AdmAuthor")));
 			Assert.Equal("0", Value("select pending + 0 from forum_post where ID = ?", reply));
 			Assert.Equal("2 " + reply, Value("select concat(post_count, ' ', last_forum_post_id_fk) from forum_thread where ID = ?", live));
 			Assert.Equal("1 2", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
@@ -217,16 +217,16 @@ namespace Forum.Tests
 			Assert.Equal("1 2", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
 			Assert.Equal("1", Value("select post_count from forum_member where ID = ?", author));
 
-			moderator.Post(Site.Fields("action", "edit_thread_title", "postid", first.ToString(), "note", "Adm5 renamed thread"));
+			moderator.Post(Site.Fields("action", "edit_thread_title", "postid", first.ToString(), "note", "Adm renamed thread"));
 			moderator.Post(Site.Fields("action", "approve", "postid", first.ToString(), "note", ""));
-			site.Mail.WaitFor(Email("Adm5Author"));
-			Assert.Equal("0 1 Adm5 renamed thread", Value("select concat(pending, ' ', post_count, ' ', thread_title) from forum_thread where ID = ?", fresh));
+			site.Mail.WaitFor(Email("AdmAuthor"));
+			Assert.Equal("0 1 Adm renamed thread", Value("select concat(pending, ' ', post_count, ' ', thread_title) from forum_thread where ID = ?", fresh));
 			Assert.Equal("2 3", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
 
-			moderator.Post(Site.Fields("action", "reject", "postid", badReply.ToString(), "note", "Adm5 off topic"));
-			Assert.Contains("Adm5 off topic", site.Mail.WaitFor(Email("Adm5Author")));
-			moderator.Post(Site.Fields("action", "reject", "postid", badFirst.ToString(), "note", "Adm5 duplicate"));
-			Assert.Contains("Adm5 duplicate", site.Mail.WaitFor(Email("Adm5Author")));
+			moderator.Post(Site.Fields("action", "reject", "postid", badReply.ToString(), "note", "Adm off topic"));
+			Assert.Contains("Adm off topic", site.Mail.WaitFor(Email("AdmAuthor")));
+			moderator.Post(Site.Fields("action", "reject", "postid", badFirst.ToString(), "note", "Adm duplicate"));
+			Assert.Contains("Adm duplicate", site.Mail.WaitFor(Email("AdmAuthor")));
 			Assert.Equal("0", Value("select count(*) from forum_post where ID in (?, ?)", badReply, badFirst));
 			Assert.Equal("0", Value("select count(*) from forum_thread where ID = ?", badThread));
 			Assert.Equal("2 3", Value("select concat(thread_count, ' ', post_count) from forum_category where ID = ?", c));
@@ -237,22 +237,22 @@ namespace Forum.Tests
 		[Fact]
 		public void PendingThreadTitlesShowToTheModeratorAsTyped()
 		{
-			int c = Category("Adm5 quoting", 0, 96, true);
-			int author = Member("Adm5Quoter");
-			int t = Thread(c, author, "Adm5 \"best\" tools & tips", true);
-			int first = Post(t, c, author, "Adm5 \"best\" tools & tips", true);
+			int c = Category("Adm quoting", 0, 96, true);
+			int author = Member("AdmQuoter");
+			int t = Thread(c, author, "Adm \"best\" tools & tips", true);
+			int first = Post(t, c, author, "Adm \"best\" tools & tips", true);
 			string html = Admin().Get("forum_moderate_posts&category_id=" + c);
-			Assert.Contains("editThreadTitle(" + first + ",\"Adm5 \\&quot;best\\&quot; tools &amp; tips\")", html);
-			Assert.Contains(">Adm5 &quot;best&quot; tools &amp; tips</a>", html);
-			Assert.Contains("<b>Adm5 &quot;best&quot; tools &amp; tips</b>", html);
+			Assert.Contains("editThreadTitle(" + first + ",\"Adm \\&quot;best\\&quot; tools &amp; tips\")", html);
+			Assert.Contains(">Adm &quot;best&quot; tools &amp; tips</a>", html);
+			Assert.Contains("<b>Adm &quot;best&quot; tools &amp; tips</b>", html);
 		}
 
 		[Fact]
 		public void CategoryPermissionsAddChangeAndRemoveGroupMembers()
 		{
-			int c = Category("Adm5 private", 0, 94, false, true);
-			Thread(c, 1, "Adm5 secret thread", false);
-			int t = Member("Adm5Team", "", true);
+			int c = Category("Adm private", 0, 94, false, true);
+			Thread(c, 1, "Adm secret thread", false);
+			int t = Member("AdmTeam", "", true);
 			Browser admin = Admin();
 			string html = admin.Get("forum_category_admin&category_id=" + c);
 			Assert.Contains("id=\"member_" + t + "\" onclick=\"updateUser(" + t + ")\" >", html);
@@ -261,7 +261,7 @@ namespace Forum.Tests
 			admin.Post(Site.Fields("user_id", t.ToString(), "admin", "false", "moderator", "false", "group_member", "true"));
 			Assert.Equal("0 0", Value("select concat(IsAdmin, ' ', IsModerator) from forum_group where CategoryId = ? and MemberId = ?", c, t));
 			Assert.Contains("id=\"member_" + t + "\" onclick=\"updateUser(" + t + ")\" checked>", admin.Html);
-			Assert.Contains("Adm5 secret thread", As("Adm5Team").Get("forum_threads&category_id=" + c));
+			Assert.Contains("Adm secret thread", As("AdmTeam").Get("forum_threads&category_id=" + c));
 
 			admin.Post(Site.Fields("user_id", t.ToString(), "admin", "false", "moderator", "true", "group_member", "true"));
 			Assert.Equal("0 1", Value("select concat(IsAdmin, ' ', IsModerator) from forum_group where CategoryId = ? and MemberId = ?", c, t));
@@ -314,18 +314,18 @@ namespace Forum.Tests
 		[Fact]
 		public void EditUserChangesDetailsPasswordAndAvatar()
 		{
-			int u = Member("Adm5Edited", "Old Co");
-			Member("Adm5Taken");
+			int u = Member("AdmEdited", "Old Co");
+			Member("AdmTaken");
 			Site.Scalar("update forum_member set forum_avatar = 'team_member.gif' where ID = ?", u);
 			Browser admin = Admin();
 			string page = "admin/admin_user_edit&user_id=" + u;
 			Func<string, string[], string> post = (button, fields) => { admin.Get(page); return admin.Post(Site.Fields(fields), button); };
 			Assert.Contains("src=\"/images/users/team_member.gif\"", admin.Get(page));
 
-			Assert.Contains("already used by another member", post("submit_update_account", new[] { "account_email", Email("Adm5Taken") }));
-			post("submit_update_account", new[] { "account_email", "adm5renamed@admin5.test", "account_name_first", "Adm5Renamed", "account_company", "New Co" });
+			Assert.Contains("already used by another member", post("submit_update_account", new[] { "account_email", Email("AdmTaken") }));
+			post("submit_update_account", new[] { "account_email", "admrenamed@admin.test", "account_name_first", "AdmRenamed", "account_company", "New Co" });
 			Assert.Contains("The details have been updated.", admin.Html);
-			Assert.Equal("adm5renamed@admin5.test Adm5Renamed New Co", Value("select concat(email, ' ', name_first, ' ', company) from forum_member where ID = ?", u));
+			Assert.Equal("admrenamed@admin.test AdmRenamed New Co", Value("select concat(email, ' ', name_first, ' ', company) from forum_member where ID = ?", u));
 
 			Assert.Contains("The two passwords do not match.", post("submit_update_password", new[] { "account_password1", "secret1", "account_password2", "secret2" }));
 			Assert.Equal("pw", Value("select password from forum_member where ID = ?", u));
@@ -353,9 +353,9 @@ namespace Forum.Tests
 		[Fact]
 		public void AvatarsAreChosenFromTheGalleryOrUploadedAndMadeSmaller()
 		{
-			int u = Member("Adm5Avatar");
+			int u = Member("AdmAvatar");
 			string adminAvatar = Value("select forum_avatar from forum_member where ID = 1");
-			Browser member = As("Adm5Avatar");
+			Browser member = As("AdmAvatar");
 			string html = member.Get("forum_avatar");
 			Assert.Contains("src=\"/images/avatars/avatar1.gif\"", html);
 			Assert.Contains("function divClick(", html);
@@ -391,11 +391,11 @@ namespace Forum.Tests
 		[Fact]
 		public void AdminPagesAreReachedOnlyByThoseTheyAreFor()
 		{
-			int c = Category("Adm5 guarded", 0, 95, true);
-			int ga = Member("Adm5GuardAdmin"), mod = Member("Adm5GuardMod"), m = Member("Adm5Plain");
+			int c = Category("Adm guarded", 0, 95, true);
+			int ga = Member("AdmGuardAdmin"), mod = Member("AdmGuardMod"), m = Member("AdmPlain");
 			Group(c, ga, true, false);
 			Group(c, mod, false, true);
-			int t = Thread(c, m, "Adm5 guarded thread", false);
+			int t = Thread(c, m, "Adm guarded thread", false);
 			string[] pages = { "forum_new_category&category_id=0", "forum_edit_thread&thread_id=" + t, "forum_moderate_posts&category_id=" + c,
 				"forum_category_admin&category_id=" + c, "admin/admin_users", "admin/admin_user_edit&user_id=" + m, "admin/admin_webLog" };
 			Browser admin = Admin();
@@ -405,7 +405,7 @@ namespace Forum.Tests
 				Assert.DoesNotContain("please_login", admin.Url);
 			}
 			Dictionary<string, Browser> others = new Dictionary<string, Browser> {
-				{ "visitor", new Browser() }, { "member", As("Adm5Plain") }, { "group admin", As("Adm5GuardAdmin") }, { "moderator", As("Adm5GuardMod") } };
+				{ "visitor", new Browser() }, { "member", As("AdmPlain") }, { "group admin", As("AdmGuardAdmin") }, { "moderator", As("AdmGuardMod") } };
 			foreach (KeyValuePair<string, Browser> who in others)
 				foreach (string page in pages)
 				{

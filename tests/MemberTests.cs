@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Forum.Tests
 {
-	// Issue 3: register, log in and out, lost password, my account, signature, member profile, private message.
+	// Member pages: register, log in and out, lost password, my account, signature, member profile, private message.
 	[Collection("site")]
 	public class MemberTests
 	{
@@ -184,7 +184,7 @@ namespace Forum.Tests
 			Assert.Equal("", Site.Scalar("select forum_avatar from forum_member where id = ?", id));
 			Assert.Contains("/images/none.gif", member.Html);
 
-			// the avatar page is written under another issue: only where the button leads is checked
+			// the avatar page has its own test (AdminTests): only where the button leads is checked
 			try
 			{
 				member.Post(Site.Fields(), "action_browse");
