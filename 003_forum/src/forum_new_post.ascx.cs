@@ -164,14 +164,7 @@ namespace fentedor.forum
 					lblSubject.Text = Server.HtmlEncode(thisPost.subject);
 					lblBody.Text = thisPost.body;
 					lblAuthorAvatarImage.Text = thisPost.author_avatar_image;
-					if(thisPost.subject.IndexOf("RE:") == 0)
-					{
-						this.lblNewSubject.Text = Server.HtmlEncode(thisPost.subject);
-					}
-					else
-					{
-						this.lblNewSubject.Text = "RE: " + Server.HtmlEncode(thisPost.subject);
-					}
+					this.lblNewSubject.Text = Server.HtmlEncode(replySubject(thisPost.subject));
 
 					if(postText != null)
 					{
@@ -220,6 +213,15 @@ namespace fentedor.forum
 				MGLogger.logError(ex);
 			}
 		}
+
+		/// <summary>
+		/// The subject of a reply: the answered post's subject, with "RE: " before it unless it starts with "RE:".
+		/// </summary>
+		private static string replySubject(string subject)
+		{
+			return subject.IndexOf("RE:") == 0 ? subject : "RE: " + subject;
+		}
+
 		private void submitForumPost()
 		{
 			try
@@ -269,7 +271,7 @@ namespace fentedor.forum
 				thisPost.forum_thread_id_fk = thisThread.ID;                
 				thisPost.forum_category_id_fk = thisCategory.ID;                
 				thisPost.post_date = DateTime.Now;
-				thisPost.subject = replyTo.subject.IndexOf("RE:") == 0 ? replyTo.subject : "RE: " + replyTo.subject;
+				thisPost.subject = replySubject(replyTo.subject);
 				thisPost.member_id_fk = thisMember.ID;
 				forum_PostDAO.Forum_Post.Rows.Add(thisPost);
 				forum_PostDAO.update();
