@@ -295,18 +295,23 @@ namespace fentedor.forum.DAL.DAO
                 {
                 }
 
-                string SQL = "select is_private from Forum_Category where Id = ?" ;
-                OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
-                cmd.Parameters.Add("@Id", cat_id) ;
-
-                bool ret = (bool)cmd.ExecuteScalar() ;
-
+                bool ret;
                 try
                 {
-                    conn.Close();
+                    string SQL = "select is_private from Forum_Category where Id = ?" ;
+                    OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
+                    cmd.Parameters.Add("@Id", cat_id) ;
+                    ret = (bool)cmd.ExecuteScalar() ;
                 }
-                catch
+                finally
                 {
+                    try
+                    {
+                        conn.Close();
+                    }
+                    catch
+                    {
+                    }
                 }
 
                 return ret;

@@ -122,19 +122,24 @@ namespace fentedor.forum.DAL.DAO
 				{
 				}
 
-				string SQL = "select count(*) from Forum_Group where categoryId = ? AND memberId = ?" ;
-				OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
-				cmd.Parameters.Add("@category_id", category_id) ;
-				cmd.Parameters.Add("@member_id", member_id) ;
-
-				int ret = (int)cmd.ExecuteScalar() ;
-
+				int ret;
 				try
 				{
-					conn.Close();
+					string SQL = "select count(*) from Forum_Group where categoryId = ? AND memberId = ?" ;
+					OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
+					cmd.Parameters.Add("@category_id", category_id) ;
+					cmd.Parameters.Add("@member_id", member_id) ;
+					ret = (int)cmd.ExecuteScalar() ;
 				}
-				catch
+				finally
 				{
+					try
+					{
+						conn.Close();
+					}
+					catch
+					{
+					}
 				}
 
 				if (ret > 0)
@@ -166,24 +171,29 @@ namespace fentedor.forum.DAL.DAO
 				{
 				}
 
-				string SQL ;
-				if (category_id == 0)
-					SQL = "select count(*) from Forum_Group where memberId = ? AND IsAdmin = 1" ;
-				else
-					SQL = "select count(*) from Forum_Group where memberId = ? AND categoryId = ? AND IsAdmin = 1" ;
-				OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
-				cmd.Parameters.Add("@memberId", member_id) ;
-				if (category_id != 0)
-					cmd.Parameters.Add("@categoryId", category_id) ;
-
-				int ret = (int)cmd.ExecuteScalar() ;
-
+				int ret;
 				try
 				{
-					conn.Close();
+					string SQL ;
+					if (category_id == 0)
+						SQL = "select count(*) from Forum_Group where memberId = ? AND IsAdmin = 1" ;
+					else
+						SQL = "select count(*) from Forum_Group where memberId = ? AND categoryId = ? AND IsAdmin = 1" ;
+					OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
+					cmd.Parameters.Add("@memberId", member_id) ;
+					if (category_id != 0)
+						cmd.Parameters.Add("@categoryId", category_id) ;
+					ret = (int)cmd.ExecuteScalar() ;
 				}
-				catch
+				finally
 				{
+					try
+					{
+						conn.Close();
+					}
+					catch
+					{
+					}
 				}
 
 				if (ret > 0)
@@ -215,24 +225,29 @@ namespace fentedor.forum.DAL.DAO
 				{
 				}
 
-				string SQL ;
-				if (category_id == 0)
-					SQL = "select count(*) from Forum_Group where memberId = ? AND IsModerator = 1" ;
-				else
-					SQL = "select count(*) from Forum_Group where memberId = ? AND categoryId = ? AND IsModerator = 1" ;
-				OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
-				cmd.Parameters.Add("@memberId", member_id) ;
-				if (category_id != 0)
-					cmd.Parameters.Add("@categoryId", category_id) ;
-
-				int ret = (int)cmd.ExecuteScalar() ;
-
+				int ret;
 				try
 				{
-					conn.Close();
+					string SQL ;
+					if (category_id == 0)
+						SQL = "select count(*) from Forum_Group where memberId = ? AND IsModerator = 1" ;
+					else
+						SQL = "select count(*) from Forum_Group where memberId = ? AND categoryId = ? AND IsModerator = 1" ;
+					OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
+					cmd.Parameters.Add("@memberId", member_id) ;
+					if (category_id != 0)
+						cmd.Parameters.Add("@categoryId", category_id) ;
+					ret = (int)cmd.ExecuteScalar() ;
 				}
-				catch
+				finally
 				{
+					try
+					{
+						conn.Close();
+					}
+					catch
+					{
+					}
 				}
 
 				if (ret > 0)
@@ -337,21 +352,26 @@ namespace fentedor.forum.DAL.DAO
 				{
 				}
 
-				string SQL = "Insert into Forum_Group (categoryId,memberId,IsAdmin,IsModerator) values (?,?,?,?)" ;
-				OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
-				cmd.Parameters.Add("@categoryId", category_id) ;
-				cmd.Parameters.Add("@memberId", member_id) ;
-				cmd.Parameters.Add("@IsAdmin", is_admin) ;
-				cmd.Parameters.Add("@IsModerator", is_moderator) ;
-
-				int ret = cmd.ExecuteNonQuery() ;
-
+				int ret;
 				try
 				{
-					conn.Close();
+					string SQL = "Insert into Forum_Group (categoryId,memberId,IsAdmin,IsModerator) values (?,?,?,?)" ;
+					OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
+					cmd.Parameters.Add("@categoryId", category_id) ;
+					cmd.Parameters.Add("@memberId", member_id) ;
+					cmd.Parameters.Add("@IsAdmin", is_admin) ;
+					cmd.Parameters.Add("@IsModerator", is_moderator) ;
+					ret = cmd.ExecuteNonQuery() ;
 				}
-				catch
+				finally
 				{
+					try
+					{
+						conn.Close();
+					}
+					catch
+					{
+					}
 				}
 
 				if (ret > 0)
@@ -383,19 +403,24 @@ namespace fentedor.forum.DAL.DAO
 				{
 				}
 
-				string SQL = "Delete from Forum_Group where categoryId = ? AND memberId = ?";
-				OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
-				cmd.Parameters.Add("@categoryId", category_id) ;
-				cmd.Parameters.Add("@memberId", member_id) ;
-
-				int ret = cmd.ExecuteNonQuery() ;
-
+				int ret;
 				try
 				{
-					conn.Close();
+					string SQL = "Delete from Forum_Group where categoryId = ? AND memberId = ?";
+					OleDbCommand cmd = new OleDbCommand(SQL, conn) ;
+					cmd.Parameters.Add("@categoryId", category_id) ;
+					cmd.Parameters.Add("@memberId", member_id) ;
+					ret = cmd.ExecuteNonQuery() ;
 				}
-				catch
+				finally
 				{
+					try
+					{
+						conn.Close();
+					}
+					catch
+					{
+					}
 				}
 
 				if (ret > 0)

@@ -378,16 +378,19 @@ public class Forum_MemberDAO : Forum_MemberDS {
 		}
 		catch { }
 
-		string sql = "select admin from Forum_Member where ID = ?";
-		OleDbCommand thecommand = new OleDbCommand(sql, connection);
-		thecommand.Parameters.Add("@member_id", member_id);
-
-		bool admin = (bool)thecommand.ExecuteScalar();
-		
+		bool admin;
 		try {
-			connection.Close();
+			string sql = "select admin from Forum_Member where ID = ?";
+			OleDbCommand thecommand = new OleDbCommand(sql, connection);
+			thecommand.Parameters.Add("@member_id", member_id);
+			admin = (bool)thecommand.ExecuteScalar();
 		}
-		catch { }
+		finally {
+			try {
+				connection.Close();
+			}
+			catch { }
+		}
 		return admin;
 		}
 		catch (Exception ex) {

@@ -297,14 +297,20 @@ namespace fentedor.forum.DAL.DAO
 					query = "select count(*) from Forum_Post where pending = 1 and active = 1 and forum_category_id_fk IN (select categoryId from forum_group where memberId = ? AND (IsModerator = 1 OR IsAdmin = 1))";
 				}
 
-				OleDbCommand cmd = new OleDbCommand(query, connection);
-				if(!isForumAdmin)
+				int results;
+				try
 				{
-					cmd.Parameters.Add("@member_id", member_id);
+					OleDbCommand cmd = new OleDbCommand(query, connection);
+					if(!isForumAdmin)
+					{
+						cmd.Parameters.Add("@member_id", member_id);
+					}
+					results = (int)cmd.ExecuteScalar();
 				}
-				int results = (int)cmd.ExecuteScalar();
-
-				try{connection.Close();}catch{}
+				finally
+				{
+					try{connection.Close();}catch{}
+				}
 
 				if(results > 0)
 				{

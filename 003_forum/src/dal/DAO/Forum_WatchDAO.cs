@@ -189,13 +189,20 @@ namespace fentedor.forum.DAL.DAO
 				connection = new System.Data.OleDb.OleDbConnection(ConfigMgr.GetConnectionString());
 				try{ connection.Open();	}catch{}
 
-				string sql = "SELECT count(*) from forum_watch where member_id_fk = ? AND (forum_thread_id_fk = ? OR (forum_thread_id_fk = 0 AND forum_category_id_fk = ?))";
-				OleDbCommand myCommand = new OleDbCommand(sql,connection);
-				myCommand.Parameters.Add("@member_id", member_id);
-				myCommand.Parameters.Add("@thread_id", thread_id);
-				myCommand.Parameters.Add("@category_id", category_id);
-				int cnt = (int) myCommand.ExecuteScalar();
-				connection.Close();
+				int cnt;
+				try
+				{
+					string sql = "SELECT count(*) from forum_watch where member_id_fk = ? AND (forum_thread_id_fk = ? OR (forum_thread_id_fk = 0 AND forum_category_id_fk = ?))";
+					OleDbCommand myCommand = new OleDbCommand(sql,connection);
+					myCommand.Parameters.Add("@member_id", member_id);
+					myCommand.Parameters.Add("@thread_id", thread_id);
+					myCommand.Parameters.Add("@category_id", category_id);
+					cnt = (int) myCommand.ExecuteScalar();
+				}
+				finally
+				{
+					connection.Close();
+				}
 
 				if(cnt > 0){
 					return true;
@@ -218,12 +225,19 @@ namespace fentedor.forum.DAL.DAO
 				connection = new System.Data.OleDb.OleDbConnection(ConfigMgr.GetConnectionString());
 				try{ connection.Open();	}catch{}
 
-				string sql = "SELECT count(*) from forum_watch where member_id_fk = ? AND (forum_thread_id_fk = 0 AND forum_category_id_fk = ?)";
-				OleDbCommand myCommand = new OleDbCommand(sql,connection);
-				myCommand.Parameters.Add("@member_id", member_id);
-				myCommand.Parameters.Add("@category_id", category_id);
-				int cnt = (int) myCommand.ExecuteScalar();
-				connection.Close();
+				int cnt;
+				try
+				{
+					string sql = "SELECT count(*) from forum_watch where member_id_fk = ? AND (forum_thread_id_fk = 0 AND forum_category_id_fk = ?)";
+					OleDbCommand myCommand = new OleDbCommand(sql,connection);
+					myCommand.Parameters.Add("@member_id", member_id);
+					myCommand.Parameters.Add("@category_id", category_id);
+					cnt = (int) myCommand.ExecuteScalar();
+				}
+				finally
+				{
+					connection.Close();
+				}
 
 				if(cnt > 0){
 					return true;
