@@ -690,6 +690,7 @@ namespace Mongoose.ForumsConfig
 		
 		private bool SetupSQLServer()
 		{
+			OleDbConnection dbConn = null;
 			try
 			{
 				// Load the database SQL Scripts from resources
@@ -701,7 +702,7 @@ namespace Mongoose.ForumsConfig
 				createTables = createTables.Replace("[ADMIN_PASS]", Admin_Password.Replace("'", "''"));
 
 				// Connect using an OleDb Connection to the Database (requires connection string to use SQLOLEDB)
-				OleDbConnection dbConn = new OleDbConnection(this.txtConnString.Text);
+				dbConn = new OleDbConnection(this.txtConnString.Text);
 				dbConn.Open();
 
 				// Create the Tables
@@ -719,6 +720,13 @@ namespace Mongoose.ForumsConfig
 			{
 				MessageBox.Show(this, "An application error has occurred:\n\n" + ex.Message);
 				return false;
+			}
+			finally
+			{
+				if(dbConn != null)
+				{
+					dbConn.Close();
+				}
 			}
 		}
 		
@@ -764,8 +772,10 @@ namespace Mongoose.ForumsConfig
 				Stream fileStream = asm.GetManifestResourceStream("ForumsConfig.scripts." + script);
 				if(fileStream != null)
 				{
-					StreamReader reader = new StreamReader(fileStream);
-					return reader.ReadToEnd();
+					using(StreamReader reader = new StreamReader(fileStream))
+					{
+						return reader.ReadToEnd();
+					}
 				}
 				else
 				{
@@ -787,6 +797,7 @@ namespace Mongoose.ForumsConfig
 			{
 				OleDbConnection dbConn = new OleDbConnection(this.txtConnString.Text);
 				dbConn.Open();
+				dbConn.Close();
 				this.testResultsLabel.Text = "Success!";
 			}
 			catch(Exception ex)
