@@ -303,6 +303,10 @@ namespace Forum.Tests
 			Assert.Equal("0 1 0 team_member.gif", Value("select concat(active, ' ', team_member, ' ', admin, ' ', forum_avatar) from forum_member where ID = ?", name));
 			admin.Post(Site.Fields("action", "user_admin", "user_id", name.ToString()));
 			Assert.Equal("1 forum_admin.gif", Value("select concat(admin, ' ', forum_avatar) from forum_member where ID = ?", name));
+			admin.Post(Site.Fields("action", "user_team_member", "user_id", name.ToString()));
+			Assert.Equal("0 1 forum_admin.gif", Value("select concat(team_member, ' ', admin, ' ', forum_avatar) from forum_member where ID = ?", name));
+			admin.Post(Site.Fields("action", "user_admin", "user_id", name.ToString()));
+			Assert.Equal("0 ", Value("select concat(admin, ' ', forum_avatar) from forum_member where ID = ?", name));
 
 			Site.Insert("insert into forum_watch (member_id_fk, forum_category_id_fk, forum_thread_id_fk) values (?, 1, 0)", company);
 			html = admin.Post(Site.Fields("action", "user_delete", "user_id", company.ToString()));

@@ -246,6 +246,10 @@ namespace fentedor.forum.admin
 					{
 						mem.forum_avatar = "forum_admin.gif";
 					}
+					else if(mem.forum_avatar == "forum_admin.gif")
+					{
+						mem.forum_avatar = mem.team_member ? "team_member.gif" : "";
+					}
 
 					dao.update();
 				}
@@ -332,7 +336,7 @@ namespace fentedor.forum.admin
 				if(mem != null)
 				{
 					mem.team_member = !mem.team_member;
-					if(mem.team_member && mem.admin)
+					if(mem.admin)
 					{
 						mem.forum_avatar = "forum_admin.gif";
 					}
