@@ -390,6 +390,7 @@ namespace Forum.Tests
 			Assert.Equal(adminAvatar, Value("select forum_avatar from forum_member where ID = 1"));
 
 			Assert.Contains("Invalid file type", member.Post(Site.Fields(), "uploadButton", new Dictionary<string, byte[]> { { "UploadFile|me.txt", new byte[] { 65 } } }));
+			Assert.Contains("jpg, JPG, jpeg", member.Post(Site.Fields(), "uploadButton", new Dictionary<string, byte[]> { { "UploadFile|me.bmp", new byte[] { 65 } } }));
 		}
 
 		[Fact]

@@ -89,7 +89,7 @@ namespace fentedor.forum
 			string ff=".*(";
 			for(int i=0;i<AcceptedFileTypes.Length;i++)
 			{	
-				ff=ff+"[\\." + AcceptedFileTypes[i]+"]";
+				ff=ff+"\\." + AcceptedFileTypes[i];
 				if(i<AcceptedFileTypes.Length-1)
 				{
 					ff+="|";
@@ -438,7 +438,9 @@ namespace fentedor.forum
 										
 								if(uploadedImage.Width>100 || uploadedImage.Height>100)
 								{
-									uploadedImage=resizeFile(uploadedImage);
+									Image resizedImage=resizeFile(uploadedImage);
+									uploadedImage.Dispose();
+									uploadedImage=resizedImage;
 								}
 
 								
@@ -461,6 +463,7 @@ namespace fentedor.forum
 									ep.Param[1]= new EncoderParameter(e2, 24L);
 								}
 								uploadedImage.Save(fullfilename, jpegCodec, ep);
+								uploadedImage.Dispose();
 
 
 
@@ -602,6 +605,7 @@ namespace fentedor.forum
 			} 
 			catch (Exception ex)
 			{
+				MGLogger.logError(ex);
 			}
 			return null;
 		}
