@@ -232,6 +232,8 @@ namespace Forum.Tests
 
 			member.Get("forum_send_message&member_id=" + other);
 			Assert.Contains("&lt;br&gt;&lt;br&gt;Yours, &lt;b&gt;Sig&lt;/b&gt;</textarea>", member.Html);
+			member.Post(Site.Fields("postBackBody", "Typed words"));
+			Assert.Contains(">Typed words</textarea>", member.Html);
 		}
 
 		[Fact]

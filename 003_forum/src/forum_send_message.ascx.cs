@@ -81,7 +81,7 @@ namespace fentedor.forum
 					//
 					Response.Redirect(ConfigMgr.GetPageDirectory() + "member_login" + "&info=please_login");
 				}
-				if(sess_row.signature!="")
+				if(!Page.IsPostBack && sess_row.signature!="")
 				{
 					postBackBody.Value = "<br><br>" + sess_row.signature;
 				}
@@ -158,6 +158,8 @@ namespace fentedor.forum
 			catch(Exception exc)
 			{
 				MGLogger.logError(exc);
+				sentMessage=true;
+				sentMessageLabel.Text="Unable to send message.  Please try again later.";
 			}
 		}
 		#endregion
