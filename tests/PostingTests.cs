@@ -259,6 +259,11 @@ namespace Forum.Tests
 			Assert.Equal("2/" + PostId("RE: Reply topic"), ThreadCounts(ThreadOf(first)));
 			site.Mail.WaitFor("asker@posting.test");
 
+			b.Get("forum_new_post&post_id=" + first);
+			Browser expired = new Browser { Url = b.Url, Html = b.Html };
+			expired.Post(new Dictionary<string, string> { { "action", "submit_post" }, { "postBackBody", "Lost reply" } });
+			Assert.Contains("member_login&info=please_login", expired.Url);
+
 			Site.Scalar("update forum_thread set locked = 1 where ID = ?", ThreadOf(first));
 			html = b.Get("forum_new_post&post_id=" + first);
 			Assert.Contains("This thread is locked", html);

@@ -91,8 +91,8 @@ namespace Forum.Tests
 	public class Browser
 	{
 		private readonly HttpClient client;
-		public string Url { get; private set; }
-		public string Html { get; private set; }
+		public string Url { get; set; }
+		public string Html { get; set; }
 
 		public Browser()
 		{

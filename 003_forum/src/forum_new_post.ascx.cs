@@ -355,6 +355,8 @@ thisPost = forum_PostDAO.getForumPost(thisPost.ID);
 			catch(Exception ex)
 			{
 				MGLogger.logError(ex);
+				loadForumPost();
+				ResultsMessage.Text = "There was an error.";
 			}			
 		}
 

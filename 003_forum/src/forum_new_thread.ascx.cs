@@ -436,6 +436,8 @@ namespace fentedor.forum{
 			catch(Exception err)
 			{
 				MGLogger.logError(err);
+				loadNewThreadInfo();
+				ResultsMessage.Text = "There was an error.";
 			}
 
 
