@@ -287,6 +287,8 @@ namespace Forum.Tests
 			Assert.Contains("okapi is hidden", LogIn("writer@posting.test").Get("forum_post_view&member_id=" + writer));
 			html = visitor.Get("forum_post_view&post_id=" + open + "&search=OKAPI");
 			Assert.Contains("the <span class=\"highlight\">okapi</span> is shy", html);
+			Assert.Contains("the <span class=\"highlight\">okapi</span> is shy", visitor.Get("forum_post_view&post_id=" + open + "&search=OKAPI,span"));
+			Assert.Contains(">Search Results<", visitor.Get("forum_post_view&post_id=999999"));
 			html = visitor.Get("forum_post_view&post_id=" + hidden);
 			Assert.Contains("You are not authorized to view this post.", html);
 			Assert.DoesNotContain("okapi is hidden", html);
@@ -300,6 +302,7 @@ namespace Forum.Tests
 			Assert.Contains("Search returned 1 result(s).", html);
 			Assert.Contains("a <b>quokka</b> smiles at you", html);
 			Assert.Contains("forum_post_view&post_id=" + post + "&search=quokka", html);
+			Assert.Contains("a <b>quokka</b> smiles at you", Search(new Browser(), "quokka b"));
 		}
 
 		[Fact]

@@ -63,7 +63,7 @@ namespace fentedor.forum{
 					// check to see if the requested category is private.
 					// if it's private, then check to see if the current
 					// user is in that group.  If not, deny access.
-					if(Forum_CategoryDAO.isCategoryPrivate(post.forum_category_id_fk) &&
+					if(post != null && Forum_CategoryDAO.isCategoryPrivate(post.forum_category_id_fk) &&
 						!Forum_GroupDAO.isGroupMember(post.forum_category_id_fk, user_id))
 					{
 						error_div.Visible = true;
@@ -147,7 +147,7 @@ namespace fentedor.forum{
 					MatchEvaluator me = new MatchEvaluator(highlightMatchEvaluator);
 					for(int i =0; i < keys.Length; i++)
 					{
-						Regex r = new Regex(Regex.Escape(keys[i]),RegexOptions.IgnoreCase);
+						Regex r = new Regex(Regex.Escape(keys[i]) + "(?![^<]*>)",RegexOptions.IgnoreCase);
 						synopsis = r.Replace(synopsis, me);
 					}
 					

@@ -101,7 +101,7 @@ namespace fentedor.forum
 				{
 					searchTerm = searchTerms[x].Trim();
 					if(searchTerm=="") continue;
-					Regex regEx = new Regex(Regex.Escape(searchTerm),RegexOptions.IgnoreCase);
+					Regex regEx = new Regex(Regex.Escape(searchTerm) + "(?![^<]*>)",RegexOptions.IgnoreCase);
 					text = regEx.Replace(text, me);
 				}
 				return text;
