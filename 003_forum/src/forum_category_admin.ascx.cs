@@ -94,7 +94,7 @@ namespace fentedor.forum
 		private void loadTeamMembers()
 		{
 				memberDAO = new Forum_MemberDAO();
-				if(memberDAO.loadTeamMembers(cat_id)>0)
+				if(memberDAO.loadTeamMembers(cat_id)>0 || Page.IsPostBack)
 				{
 					dg_admins.DataSource=memberDAO.Forum_Member;
 					dg_admins.DataBind();	

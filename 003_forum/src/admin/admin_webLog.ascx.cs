@@ -97,7 +97,11 @@ namespace fentedor.forum.admin
 
 				this.logContainer.Controls.Add(new LiteralControl(sReader.ReadToEnd()));
 			}
-			catch{}
+			catch(Exception exc)
+			{
+				MGLogger.logError(exc);
+				this.logContainer.Controls.Add(new LiteralControl("<p class=\"forumError\">" + Server.HtmlEncode(exc.Message) + "</p>"));
+			}
 		}
 
 		/// <summary>
@@ -129,7 +133,10 @@ namespace fentedor.forum.admin
 
 				MGLogger.logMessage("LOG CLEARED by user " + ((Forum_MemberDS.Forum_MemberRow)Session[ConfigMgr.GetAppPrefix() + "member"]).full_name);
 			}
-			catch{}
+			catch(Exception exc)
+			{
+				this.logContainer.Controls.Add(new LiteralControl("<p class=\"forumError\">" + Server.HtmlEncode(exc.Message) + "</p>"));
+			}
 		}
 
 

@@ -111,9 +111,9 @@ namespace fentedor.forum.controls
 					plcModerate.Visible = false;
 				}
 			}
-			catch
+			catch(Exception exc)
 			{
-					
+				MGLogger.logError(exc);
 			}
 		}
 		#region Web Form Designer generated code

@@ -125,7 +125,10 @@ namespace fentedor.forum.DAL.DAO
                 cmd.Parameters.Add("@error_ID", error_ID);
                 cmd.ExecuteNonQuery() ;
             }
-            catch {}
+            catch(Exception exp)
+            {
+				MGLogger.logError(exp);
+            }
         }
         public void clearLog()
         {
@@ -138,6 +141,7 @@ namespace fentedor.forum.DAL.DAO
             catch(Exception exp)
             {
 				MGLogger.logError(exp);
+				throw;
             }
         }
 	}

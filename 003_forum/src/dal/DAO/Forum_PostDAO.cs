@@ -180,6 +180,7 @@ namespace fentedor.forum.DAL.DAO
 				query.Append("WHERE post.active = 1 AND post.pending = 0 AND (" + search + ")");
 
 				Clear();
+				omitRows.Clear();
 				OleDbCommand cmd = new OleDbCommand(query.ToString(), connection);
 				foreach (object value in values)
 				{
@@ -339,6 +340,7 @@ namespace fentedor.forum.DAL.DAO
 			query.Append("WHERE post.member_id_fk = ? AND post.active = 1 AND post.pending = 0");
 
 			Clear();
+			omitRows.Clear();
 			OleDbCommand cmd = new OleDbCommand(query.ToString(), connection);
 			cmd.Parameters.Add("@author_id", author_id);
 
